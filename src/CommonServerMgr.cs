@@ -55,7 +55,7 @@ public class CommonServerMgr : MonoBehaviour {
             if (!_instance)
             {
                 _instance = FindObjectOfType(typeof(CommonServerMgr)) as CommonServerMgr;
-                DontDestroyOnLoadManager.DontDestroyOnLoad(_instance.gameObject);
+                if (_instance) DontDestroyOnLoadManager.DontDestroyOnLoad(_instance.gameObject);
             }
 
             return _instance;

@@ -91,6 +91,7 @@ public class ConnectManager : MonoBehaviour
         // If SuccessNetwork has not set connect within 5 seconds, NetworkCheck shows the failure
         // panel.
         Invoke("NetworkCheck", 5f);
+        io.On(SystemEvents.connect, SuccessNetwork);
 
         // Both game panels start one canvas width off screen, on opposite sides, so the select
         // animation can slide them in.

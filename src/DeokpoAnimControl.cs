@@ -1,4 +1,3 @@
-using Lean.Transition;
 using System.Collections;
 using UnityEngine;
 

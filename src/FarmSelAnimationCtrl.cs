@@ -1,7 +1,5 @@
 using CommonClasses;
-using DeviceDetect;
 using Lean.Localization;
-using SocketIO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

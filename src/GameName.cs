@@ -5,7 +5,8 @@ public class GameName {
 	public enum Name {
 		FarmDefense,
 		FarmEp2,
-		FarmEp3
+		FarmEp3,
+		Story = FarmDefense
 	}
 	private static List<int> gameEp1;
 	private static List<int> gameEp2;

@@ -19,8 +19,8 @@ public class MainErrorManager : MonoBehaviour {
     // errortype 2 : Pwreset error
     public void onErrorMessage(string er, int tp) {
         errortype = tp;
-        ErrorCanvas.GetComponentInChildren<Text>().text = er;
         ErrorCanvas.SetActive(true);
+        ErrorCanvas.GetComponentInChildren<Text>().text = er;
         MainAnimationCtrl.instance.onErrorupPnlAni();
     }
     

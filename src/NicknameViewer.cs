@@ -78,6 +78,7 @@ public class NicknameViewer : MonoBehaviour {
     {
         string[] modifyNickname = Regex.Split(nickname, "#");
 
+        pnlNicknameBar.SetActive(true);
         pnlNicknameBar.GetComponentInChildren<Text>().text = modifyNickname[0];
 
         if (CommonServerMgr.instance.serverType == 0) { 
@@ -96,8 +97,6 @@ public class NicknameViewer : MonoBehaviour {
         {
             accountTag.text = "NONE";
         }
-
-        pnlNicknameBar.SetActive(true);
     }
 
     void OnEnable()

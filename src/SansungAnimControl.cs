@@ -1,4 +1,3 @@
-using Lean.Transition;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using Lean.Localization;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>

@@ -76,6 +76,7 @@ public class SocketIOComponent : MonoBehaviour
 		this.socket.On(SystemEvents.disconnect, () =>
 		{
 			Debug.Log("서버 연결 해제");
+			CommonServerMgr.instance.OnServerErrorPause(this.socket.Url.Authority, false);
 		});
 	}
 
