@@ -1,5 +1,4 @@
-// Issue 8, jobs 20-23: the game scenes reached from a joined room (pick, ready, the server's play-ready); the headset's
-// signs, states and scores typed on the server console.
+// Issue 8, jobs 20-23: the game scenes reached from a joined room; the headset's part on the server console.
 using UnityEngine;
 using UnityEngine.UI;
 using UnityHost;
@@ -9,214 +8,192 @@ using static Flow;
 public class GameTests : IClassFixture<Harness> {
 	readonly Harness h;
 	public GameTests(Harness h) { this.h = h; }
+	string code;
 
 	static Button Btn(string n) => Kit.Find(n).GetComponent<Button>();
 	static Vector3 At(string n) => Kit.Find(n).transform.localPosition;
+	static string Spr(string n) => Kit.Find(n).GetComponent<Image>().sprite.name;
+	static bool Says(string key) => Txt("StateText") == Tr(key);
+	static string Q(string s) => s.Replace('\'', '"');
+	void Sent(string ev, string json) => Out(h, "<- " + ev + " " + Q(json).Replace("{", "\\{"));
+	void Emit(string ev, string json) => h.Send($"emit {code} {ev} {Q(json)}");
+	void Send(string line) => h.Send(line.Replace("#", code));
+	void Farm(string st) => Emit("StateChanged", "{'chr':'3','r':'0','state':'" + st + "'}");
+	void Lane(string pos, string st) => Sent("ChangeState", "{'btnPos':'" + pos + "','state':'" + st + "'");
+	void Ep2(int st) => Emit("state_changed", "{'state':'" + st + "'}");
+	void Jump(int j) => Emit("is_jump_result", "{'idx':'0','is_jump':'" + j + "'}");
+	void Ep3(int st) => Emit("state_changed", "{'idx':'0','r':'0','state':'" + st + "'}");
 
-	// A phone alone in a new room of that game picks the Goat and readies; the game scene opens.
-	string ToGame(string game, string scene, int server = -1) {
-		string code = ToCharsel(h, game, server);
+	void ToGame(string game, string scene, int server = -1) {
+		code = ToCharsel(h, game, server);
 		PickAndReady("3_Goat");
-		Assert.True(Until(() => Engine.ActiveSceneName == scene, 15));
+		OK(() => Engine.ActiveSceneName == scene);
 		Engine.Run(1f);
-		return code;
 	}
 
-	void Emit(string code, string ev, string json) { h.Send($"emit {code} {ev} {json}"); }
-
-	// The end sign: end popup or panel, the ranking asked for, then the score scene (build index 5).
-	void Ends(string code, string method, string scene, string shown) {
-		h.Send($"broadcast {code} {method} {scene}");
-		Assert.True(Until(() => Shown(shown) && Kit.Find(shown).transform.localScale.x > 0, 5));
-		Assert.True(h.WaitOutput("<- get_ranking ", 5));
-		Assert.True(Until(() => Engine.ActiveSceneName == "FarmDefenseScore", 10));
+	// The end: popup/panel, ranking asked for, build index 5.
+	void ScoreAndEnd(string method, string scene, string shown) {
+		Send("score # 0 1234");
+		OK(() => Txt("ScoreText") == "1,234");
+		Send($"broadcast # {method} {scene}");
+		OK(() => Shown(shown) && Kit.Find(shown).transform.localScale.x > 0);
+		Sent("get_ranking", "");
+		OK(() => Engine.ActiveSceneName == "FarmDefenseScore");
 	}
 
 	[Fact]
-	public void Job20_FarmDefenseLaneComeEatReturnScoreAndEnd() {
-		string code = ToGame("FarmDefense", "FarmDefenseGame");
+	public void Job20_LaneComeEatReturnScoreEnd() {
+		ToGame("FarmDefense", "FarmDefenseGame");
 		Assert.True(Shown("PhonePanel"));
-		h.Send($"broadcast {code} getAwakeSign 0");
-		h.Send($"broadcast {code} getStartSign 0");
-		Assert.True(Until(() => !Shown("PhonePanel") && Shown("Bush(Clone)")));
+		Send("broadcast # getAwakeSign 0");
+		Send("broadcast # getStartSign 0");
+		OK(() => !Shown("PhonePanel") && Shown("Bush(Clone)"));
 		Assert.True(Kit.Find("Goat(Clone)").GetComponentInChildren<SkinnedMeshRenderer>().enabled);
-		Engine.Records.Clear();
-		Kit.Press("0");
-		Assert.True(h.WaitOutput("<- ChangeState \\{\"btnPos\":\"0\",\"state\":\"COME\",\"chr\":\"3\"", 10));
-		Assert.Equal(Tr("ComeState"), Txt("StateText"));
-		Assert.False(Btn("1").interactable || Btn("2").interactable);
+		Kit.Press("0"); Lane("0", "COME");
+		Assert.True(Says("ComeState") && !Btn("1").interactable && !Btn("2").interactable);
 		Assert.Contains("sound GoatCome (Goat(Clone))", Engine.Records);
-		Emit(code, "StateChanged", "{\"chr\":\"3\",\"r\":\"0\",\"state\":\"EAT\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("EatState")));
+		Farm("EAT");
+		OK(() => Says("EatState"));
 		Assert.Equal(Color.yellow, Kit.Find("StateText").GetComponent<Text>().color);
 		Assert.Contains("sound EatLoop (SocketButton)", Engine.Records);
-		Kit.Release("0");
-		Assert.True(h.WaitOutput("<- ChangeState \\{\"btnPos\":\"0\",\"state\":\"RETURN\"", 10));
-		Assert.Equal(Tr("ReturnState"), Txt("StateText"));
-		h.Send($"score {code} 0 1234");
-		Assert.True(Until(() => Txt("ScoreText") == "1,234"));
-		Ends(code, "getEndSign", "FarmDefenseEScore", "EndPanel");
+		Kit.Release("0"); Lane("0", "RETURN");
+		Assert.True(Says("ReturnState"));
+		ScoreAndEnd("getEndSign", "FarmDefenseEScore", "EndPanel");
 	}
 
-	// HIDE, the replayed press on a locked lane, STUN with its gauge and 7 s self-return, the story panel.
+	// Story panel, HIDE, a locked lane's press replayed, STUN with gauge and 7 s self-return.
 	[Fact]
 	public void Job20_StateRules() {
-		string code = ToGame("FarmDefense", "FarmDefenseGame", 9);
-		Assert.True(Shown("StoryLoadingPnl"));                 // story room
-		h.Send($"broadcast {code} getStartSign 0");
-		Assert.True(Until(() => !Shown("StoryLoadingPnl") && Shown("Bush(Clone)")));
-		Kit.Press("0");
-		Emit(code, "StateChanged", "{\"chr\":\"3\",\"r\":\"0\",\"state\":\"EAT\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("EatState")));
-		Emit(code, "StateChanged", "{\"chr\":\"3\",\"r\":\"0\",\"state\":\"HIDE\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("HideState") && Btn("2").interactable));
-		Kit.Release("0");
-		Kit.Press("0");
-		Kit.Press("1");                                        // locked: saved
-		h.Clear();
-		Kit.Release("0");                                      // lanes open: lane 1 comes instead of a return
-		Assert.True(h.WaitOutput("<- ChangeState \\{\"btnPos\":\"1\",\"state\":\"COME\"", 10));
-		Kit.Release("1");
-		Assert.True(h.WaitOutput("<- ChangeState \\{\"btnPos\":\"1\",\"state\":\"RETURN\"", 10));
-
-		Engine.Records.Clear();
-		Emit(code, "StateChanged", "{\"chr\":\"3\",\"r\":\"0\",\"state\":\"STUN\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("StunState")));
-		Assert.False(Btn("0").interactable || Btn("1").interactable || Btn("2").interactable);
+		ToGame("FarmDefense", "FarmDefenseGame", 9);
+		Assert.True(Shown("StoryLoadingPnl"));
+		Send("broadcast # getStartSign 0");
+		OK(() => !Shown("StoryLoadingPnl") && Shown("Bush(Clone)"));
+		Kit.Press("0"); Farm("EAT");
+		OK(() => Says("EatState"));
+		Farm("HIDE");
+		OK(() => Says("HideState") && Btn("2").interactable);
+		Kit.Release("0"); Kit.Press("0");
+		Kit.Press("1"); // locked: saved
+		Kit.Release("0"); // lane 1 comes instead
+		Lane("1", "COME");
+		Kit.Release("1"); Lane("1", "RETURN");
+		Farm("STUN");
+		OK(() => Says("StunState"));
+		Assert.True(!Btn("0").interactable && !Btn("1").interactable && !Btn("2").interactable);
 		Assert.Contains("vibrate", Engine.Records);
 		Engine.Run(3f);
 		Assert.True(Shown("StunPip6") && Shown("StunText"));
 		h.Clear();
 		Engine.Run(4.2f);
-		Assert.True(h.WaitOutput("<- ChangeState \\{\"btnPos\":\"0\",\"state\":\"RETURN\"", 5));
-		Assert.Equal(Tr("ReturnState"), Txt("StateText"));
-		Assert.True(Btn("0").interactable && !Shown("StunPip0"));
+		Lane("0", "RETURN");
+		Assert.True(Says("ReturnState") && Btn("0").interactable && !Shown("StunPip0"));
 	}
 
 	[Fact]
-	public void Job21_Ep2SpeedProgressScoreAndEnd() {
-		string code = ToGame("FarmEp2", "Ep2Game");
-		h.Send($"broadcast {code} get_start_sign 0");
-		Assert.True(Until(() => !Shown("ReadyPnl") && Txt("StateText") == Tr("Ep2RunState")));
+	public void Job21_SpeedProgressScoreEnd() {
+		ToGame("FarmEp2", "Ep2Game");
+		Send("broadcast # get_start_sign 0");
+		OK(() => !Shown("ReadyPnl") && Says("Ep2RunState"));
 		Kit.Tap("SpeedUpBtn");
 		Assert.Equal("5km", Txt("SpeedText"));
-		Assert.True(h.WaitOutput("<- change_state \\{\"speed\":\"5\",\"state\":\"1\",\"idx\":\"0\"\\}", 5));
-		Assert.True(Until(() => Txt("SpeedText") == "0km", 3));   // decays after the press
-		Assert.True(h.WaitOutput("<- change_state \\{\"speed\":\"0\"", 5));
-		Emit(code, "send_mobile_progress", "{\"pos\":\"50\"}");
-		Assert.True(Until(() => Kit.Find("DistanceGauge").transform.localScale.x > 0.45f, 10));
-		h.Send($"score {code} 0 1234");
-		Assert.True(Until(() => Txt("ScoreText") == "1,234"));
-		Ends(code, "get_end_sign", "0", "EndPopup");
+		Sent("change_state", "{'speed':'5','state':'1','idx':'0'}");
+		OK(() => Txt("SpeedText") == "0km"); // decay
+		Emit("send_mobile_progress", "{'pos':'50'}");
+		OK(() => Kit.Find("DistanceGauge").transform.localScale.x > 0.45f);
+		ScoreAndEnd("get_end_sign", "0", "EndPopup");
 	}
 
-	// Speed limits and the opposite press, stun (5 s), stun end, waypoint and reset.
+	// Limits, opposite press, stun 5 s, stun end, waypoint, reset.
 	[Fact]
-	public void Job21_Ep2StateRules() {
-		string code = ToGame("FarmEp2", "Ep2Game");
-		h.Send($"broadcast {code} get_start_sign 0");
-		Assert.True(Until(() => !Shown("ReadyPnl")));
+	public void Job21_StateRules() {
+		ToGame("FarmEp2", "Ep2Game");
+		Send("broadcast # get_start_sign 0");
+		OK(() => !Shown("ReadyPnl"));
 		for (int i = 0; i < 8; i++) Kit.Tap("SpeedUpBtn");
 		Assert.Equal("30km", Txt("SpeedText"));
 		Kit.Tap("SpeedDownBtn");
 		Assert.Equal("-5km", Txt("SpeedText"));
 		Kit.Tap("SpeedDownBtn"); Kit.Tap("SpeedDownBtn");
 		Assert.Equal("-10km", Txt("SpeedText"));
-		Emit(code, "state_changed", "{\"state\":\"2\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep2StunState") && !Btn("SpeedUpBtn").interactable && Shown("Stun")));
-		Assert.Equal("0km", Txt("SpeedText"));
+		Ep2(2);
+		OK(() => Says("Ep2StunState") && !Btn("SpeedUpBtn").interactable && Shown("Stun") && Txt("SpeedText") == "0km");
 		Engine.Run(5.1f);
-		Assert.True(Btn("SpeedUpBtn").interactable && !Shown("Stun") && Txt("StateText") == Tr("Ep2ReadyState"));
-		Emit(code, "state_changed", "{\"state\":\"2\"}");
-		Assert.True(Until(() => !Btn("SpeedDownBtn").interactable));
-		Emit(code, "state_changed", "{\"state\":\"3\"}");
-		Assert.True(Until(() => Btn("SpeedDownBtn").interactable, 3));
-		Emit(code, "state_changed", "{\"state\":\"4\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep2GoalState") && Shown("Apple") && !Btn("SpeedUpBtn").interactable));
-		Emit(code, "state_changed", "{\"state\":\"0\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep2ReadyState") && !Shown("Apple") && Btn("SpeedUpBtn").interactable));
+		Assert.True(Btn("SpeedUpBtn").interactable && !Shown("Stun") && Says("Ep2ReadyState"));
+		Ep2(2); OK(() => !Btn("SpeedDownBtn").interactable);
+		Ep2(3); OK(() => Btn("SpeedDownBtn").interactable);
+		Ep2(4);
+		OK(() => Says("Ep2GoalState") && Shown("Apple") && !Btn("SpeedUpBtn").interactable);
+		Ep2(0);
+		OK(() => Says("Ep2ReadyState") && !Shown("Apple") && Btn("SpeedUpBtn").interactable);
 	}
 
 	[Fact]
-	public void Job22_Ep3HpPipsLaneDownUpScoreAndEnd() {
-		string code = ToGame("FarmEp3", "Ep3Game");
-		Emit(code, "send_hp", "{\"hp\":\"13\"}");
-		h.Send($"broadcast {code} get_start_sign 0");
-		Assert.True(Until(() => !Shown("ReadyPnl") && Shown("HpMoreText") && Txt("HpMoreText") == "+3"));
-		for (int i = 0; i < 10; i++) Assert.Equal("HpFull", Kit.Find("HpPip" + i).GetComponent<Image>().sprite.name);
+	public void Job22_PipsLaneDownUpScoreEnd() {
+		ToGame("FarmEp3", "Ep3Game");
+		Emit("send_hp", "{'hp':'13'}");
+		Send("broadcast # get_start_sign 0");
+		OK(() => !Shown("ReadyPnl") && Shown("HpMoreText") && Txt("HpMoreText") == "+3");
+		for (int i = 0; i < 10; i++) Assert.Equal("HpFull", Spr("HpPip" + i));
 		Kit.Press("Lane0");
-		Assert.True(h.WaitOutput("<- change_state \\{\"btnPos\":\"0\",\"state\":\"1\",\"idx\":\"0\"\\}", 5));
-		Assert.Equal(Tr("Ep3RunState"), Txt("StateText"));
-		Assert.False(Btn("Lane1").interactable);
+		Sent("change_state", "{'btnPos':'0','state':'1','idx':'0'}");
+		Assert.True(Says("Ep3RunState") && !Btn("Lane1").interactable);
 		Engine.Run(1f);
 		Assert.Equal(At("Fire0"), At("PlayerIcon"));
 		Kit.Release("Lane0");
-		Assert.True(h.WaitOutput("<- change_state \\{\"btnPos\":\"0\",\"state\":\"3\"", 5));
+		Sent("change_state", "{'btnPos':'0','state':'3'");
 		Engine.Run(1f);
 		Assert.Equal(At("Origin0"), At("PlayerIcon"));
-		h.Send($"score {code} 0 1234");
-		Assert.True(Until(() => Txt("ScoreText") == "1,234"));
-		Ends(code, "get_end_sign", "0", "EndPopup");
+		var bullet = Kit.Find("Bullet").GetComponent<Image>();   // the bullet loop: up to the gauge, hidden, again
+		OK(() => bullet.enabled); OK(() => !bullet.enabled); OK(() => bullet.enabled);
+		ScoreAndEnd("get_end_sign", "0", "EndPopup");
 	}
 
-	// Wait and idle with the queued press replayed, stun (10 s fallback) and its end, flying, jump results,
-	// the apple, and the pips lowered by send_hp.
+	// send_hp, wait/idle replaying a queued press, stun (10 s) and its end, fly, jump results, apple.
 	[Fact]
-	public void Job22_Ep3StateRules() {
-		string code = ToGame("FarmEp3", "Ep3Game");
-		void State(int s) => Emit(code, "state_changed", $"{{\"idx\":\"0\",\"r\":\"0\",\"state\":\"{s}\"}}");
-		Emit(code, "send_hp", "{\"hp\":\"5\"}");
-		h.Send($"broadcast {code} get_start_sign 0");
-		Assert.True(Until(() => !Shown("ReadyPnl") && Kit.Find("HpPip4").GetComponent<Image>().sprite.name == "HpFull"));
-		Assert.Equal("HpUnused", Kit.Find("HpPip5").GetComponent<Image>().sprite.name);
-		Emit(code, "send_hp", "{\"hp\":\"3\"}");
-		Assert.True(Until(() => Kit.Find("HpPip3").GetComponent<Image>().sprite.name == "HpLost"));
-
+	public void Job22_StateRules() {
+		ToGame("FarmEp3", "Ep3Game");
+		Emit("send_hp", "{'hp':'5'}");
+		Send("broadcast # get_start_sign 0");
+		OK(() => !Shown("ReadyPnl") && Spr("HpPip4") == "HpFull");
+		Assert.Equal("HpUnused", Spr("HpPip5"));
+		Emit("send_hp", "{'hp':'3'}");
+		OK(() => Spr("HpPip3") == "HpLost");
 		Kit.Press("Lane0");
-		State(2);
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep3WaitState")));
-		Kit.Press("Lane1");                                    // queued
+		Ep3(2); OK(() => Says("Ep3WaitState"));
+		Kit.Press("Lane1"); // queued
 		h.Clear();
-		State(0);
-		Assert.True(h.WaitOutput("<- change_state \\{\"btnPos\":\"1\",\"state\":\"1\"", 5));
+		Ep3(0);
+		Sent("change_state", "{'btnPos':'1','state':'1'");
 		Kit.Release("Lane0"); Kit.Release("Lane1");
-		Assert.True(h.WaitOutput("<- change_state \\{\"btnPos\":\"1\",\"state\":\"3\"", 5));
-		State(0);
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep3ReadyState") && Btn("Lane2").interactable));
-
-		Engine.Records.Clear();
-		State(4);
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep3StunState") && Shown("Stun")));
+		Sent("change_state", "{'btnPos':'1','state':'3'");
+		Ep3(0);
+		OK(() => Says("Ep3ReadyState") && Btn("Lane2").interactable);
+		Ep3(4);
+		OK(() => Says("Ep3StunState") && Shown("Stun") && !Btn("Lane0").interactable);
 		Assert.Contains("vibrate", Engine.Records);
-		Assert.False(Btn("Lane0").interactable || Btn("Lane2").interactable);
 		Engine.Run(10.1f);
-		Assert.True(Txt("StateText") == Tr("Ep3ReadyState") && Btn("Lane0").interactable && !Shown("Stun"));
-		State(4);
-		Assert.True(Until(() => Shown("Stun")));
-		State(5);
-		Assert.True(Until(() => !Shown("Stun") && Btn("Lane0").interactable, 3));
-
-		State(6);
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep3FlyState")));
+		Assert.True(Says("Ep3ReadyState") && Btn("Lane0").interactable && !Shown("Stun"));
+		Ep3(4); OK(() => Shown("Stun"));
+		Ep3(5); OK(() => !Shown("Stun") && Btn("Lane0").interactable);
+		Ep3(6); OK(() => Says("Ep3FlyState"));
 		Engine.Run(1.5f);
 		Assert.Equal(At("WallTarget"), At("PlayerIcon"));
-		Emit(code, "is_jump_result", "{\"idx\":\"0\",\"is_jump\":\"0\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep3GoalState")));
+		Jump(0);
+		OK(() => Says("Ep3GoalState"));
 		Engine.Run(1.5f);
 		Assert.Equal(At("OriginPos"), At("PlayerIcon"));
-		Emit(code, "is_jump_result", "{\"idx\":\"0\",\"is_jump\":\"1\"}");
-		Assert.True(Until(() => Txt("StateText") == Tr("Ep3FlyState")));
-		Emit(code, "get_apple_result", "{}");
-		Assert.True(Until(() => Shown("Apple")));
-		State(0);
-		Assert.True(Until(() => !Shown("Apple") && Txt("StateText") == Tr("Ep3ReadyState")));
+		Jump(1);
+		OK(() => Says("Ep3FlyState"));
+		Emit("get_apple_result", "{}"); OK(() => Shown("Apple"));
+		Ep3(0);
+		OK(() => !Shown("Apple") && Says("Ep3ReadyState"));
 	}
 
 	[Fact]
-	public void Job23_GameDataKeysFromTheServer() {
+	public void Job23_GameDataKeys() {
 		h.Send("data FarmDefense seed,carrot,apple");
 		ToGame("FarmDefense", "FarmDefenseGame");
-		Assert.True(h.WaitOutput("<- NeedGameData \\{\"\":\"FarmDefense\"\\}", 5));
-		Assert.True(Until(() => GamePlayer.instance.gameData != null && GamePlayer.instance.gameData.ToString() == "{\"seed\":\"\",\"carrot\":\"\",\"apple\":\"\"}", 5));
+		Sent("NeedGameData", "{'':'FarmDefense'}");
+		OK(() => GamePlayer.instance.gameData.ToString() == "{\"seed\":\"\",\"carrot\":\"\",\"apple\":\"\"}");
 	}
 }

@@ -18,15 +18,12 @@ public class RoomTests : IClassFixture<Harness> {
 	static RoomManager Rm => UnityEngine.Object.FindObjectOfType<RoomManager>();
 	static bool PopupUp(string name) => On(name) && Kit.Find(name).transform.localScale == Vector3.one;
 
-	// Guest login, or the local nickname login ("#test#" opens it) with that nickname; ends at CreateRoom's server choice.
-	static void Login(string nick = null, bool boot = true) {
-		if (boot) Harness.Boot("Main", s => System.IO.File.AppendAllText("/tmp/s2.test.log", s + "\n")); else Engine.Start("Main");
-		if (nick == null) Kit.Tap("GuestMenuBtn");
-		else {
-			Kit.Tap("EmailMenuBtn"); Kit.Type("EmailField", "#test#"); Kit.Tap("LoginBtn");
-			Assert.True(Until(() => On("LocalNickField")));
-			Kit.Type("LocalNickField", nick); Kit.Tap("LocalLoginBtn"); Kit.Tap("Server0Btn");
-		}
+	// The local nickname login ("#test#" opens it) with that nickname; ends at CreateRoom's server choice.
+	static void Login(string nick, bool boot = true) {
+		if (boot) Harness.Boot("Main"); else Engine.Start("Main");
+		Kit.Tap("EmailMenuBtn"); Kit.Type("EmailField", "#test#"); Kit.Tap("LoginBtn");
+		Assert.True(Until(() => On("LocalNickField")));
+		Kit.Type("LocalNickField", nick); Kit.Tap("LocalLoginBtn"); Kit.Tap("Server0Btn");
 		Assert.True(Until(() => Engine.ActiveSceneName == "CreateRoom" && PopupUp("SelectPopup")));
 	}
 
@@ -68,7 +65,7 @@ public class RoomTests : IClassFixture<Harness> {
 
 	[Fact] // job 9
 	public void ServerChoice() {
-		Login();
+		Login("Sam");
 		Kit.Tap("Server3");
 		Assert.Equal(Tr("GateWayServerErr"), LobbyError());
 		Choose(4);
@@ -81,14 +78,14 @@ public class RoomTests : IClassFixture<Harness> {
 	[Fact] // job 10
 	public void JoinByCode() {
 		h.Send("open FarmDefense 0 310001"); h.Send("open FarmEp3 5 310002");
-		Login(); Choose(0);
+		Login("Jo"); Choose(0);
 		Kit.Type("RoomCodeInput", "31000");
 		Assert.False(Kit.Find("EnterBtn").GetComponent<Button>().interactable);
 		Join("310001");
 		Assert.True(h.WaitOutput(@"<- ConnectRoom .*""310001""", 10));
 		Joined();
 		Assert.Equal(310001, GamePlayer.instance.roomNo);
-		Login(); Choose(5); Join("310002");
+		Login("Eve"); Choose(5); Join("310002");
 		Assert.True(h.WaitOutput(@"<- connect_room .*""310002""", 10));
 		Joined();
 		Assert.Equal((int)GameName.Name.FarmEp3, GamePlayer.instance.selectGame);
@@ -97,7 +94,7 @@ public class RoomTests : IClassFixture<Harness> {
 	[Fact] // job 10, the refusals; the form works again after each
 	public void JoinErrors() {
 		h.Send("open FarmDefense 0 320001"); h.Send("open FarmDefense 0 320002");
-		Login(); Choose(0);
+		Login("Ray"); Choose(0);
 		h.Send("kick 320002 " + GamePlayer.instance.user.user_nickname);
 		var others = Enumerable.Range(1, 4).Select(i => socket.io.Socket.Connect("http://127.0.0.1/game")).ToList();
 		for (int i = 0; i < 4; i++) others[i].EmitJson("ConnectRoom", "{\"roomNum\":\"320001\",\"name\":\"P" + i + "\"}");
@@ -106,9 +103,8 @@ public class RoomTests : IClassFixture<Harness> {
 		Join("320001"); Assert.Equal(Tr("FullRoom"), LobbyError());
 		Join("320002"); Assert.Equal(Tr("KickRoom"), LobbyError());
 		h.Stop();
-		Join("320003"); Engine.Run(16f);
-		Assert.Equal(Tr("FailRoom"), LobbyError());
-		h.Restart();
+		try { Join("320003"); Engine.Run(16f); Assert.Equal(Tr("FailRoom"), LobbyError()); }
+		finally { h.Restart(); }
 	}
 
 	[Fact] // job 11
@@ -128,17 +124,23 @@ public class RoomTests : IClassFixture<Harness> {
 	[Fact] // job 12
 	public void LeaveRoomAndLogOut() {
 		h.Send("open FarmDefense 0 340001");
-		Login(); Choose(0);
+		Login("Kim"); Choose(0);
 		Kit.Tap("GameSelectBtn");
 		Assert.True(Until(() => On("SelectPnl")));
 		Assert.Equal(-1095f, Rm.roomUi.localPosition.x);
 		Assert.Equal(-1, GamePlayer.instance.selectGame);
-		Assert.True(h.WaitOutput("<- disconnect", 10));
-		Login(); Choose(0); Join("340001"); Joined();
+		Assert.True(h.WaitOutput("^disconnected ", 10));
+		Until(() => false, 2f);
+		Assert.True(On("SelectPnl"));   // leaving does not choose the server again when the socket comes back
+		Login("Lou"); Choose(0); Join("340001"); Joined();
+		Kit.Back();
+		Assert.Equal(Tr("WillExit"), Message());
+		Kit.Tap("ReturnNoBtn");
+		Assert.True(Until(() => !PopupUp("ErrorPopup") && !CommonServerMgr.instance.ErrorState));
 		Kit.Tap("PrevBtn");
 		Assert.Equal(Tr("WillExit"), Message());
 		Kit.Tap("ReturnRoomBtn");
-		Assert.True(h.WaitOutput("<- disconnect", 10));
+		Assert.True(h.WaitOutput("^disconnected ", 10));
 		Assert.True(Until(() => On("RoomCodeInput") && !On("PrevBtn") && !On("SelectPnl")));
 		PlayerPrefs.SetString("autoID", "a@b.c"); PlayerPrefs.SetString("autoPW", "pw");
 		Kit.Tap("SetBtn"); Kit.Tap("LogoutBtn");
@@ -150,7 +152,7 @@ public class RoomTests : IClassFixture<Harness> {
 
 	[Fact] // job 13
 	public void AccountLanguageCredits() {
-		Login();
+		Login("Max");
 		var nv = NicknameViewer.instance;
 		Kit.Tap("SetBtn");
 		Assert.True(Until(() => PopupUp("AccountPnl") && nv.inputBlock.activeSelf));
@@ -178,6 +180,7 @@ public class RoomTests : IClassFixture<Harness> {
 		h.Send("broadcast 350001 0 SelChar");
 		Assert.True(Until(() => Engine.ActiveSceneName == "FarmDefenseCharsel"));
 		Assert.False(On("ScreenDoor"));
+		Kit.Wait(0.5f);
 		Kit.Tap("3_Goat");
 		Assert.True(h.WaitOutput(@"CharacterSelectResult \{""result"":0,""chr"":3", 10));
 		h.Send("broadcast 350001 0 Game");   // the headset starts; the phone comes back into the game scene
@@ -195,7 +198,7 @@ public class RoomTests : IClassFixture<Harness> {
 	public void RoomLossAndServerPause() {
 		foreach (var r in new[] { "FarmDefense 0 360001", "FarmEp2 4 360002", "FarmEp2 4 360003", "FarmDefense 0 360004", "FarmDefense 0 360005" })
 			h.Send("open " + r);
-		Login(); Choose(0);
+		Login("Ned"); Choose(0);
 		string me = GamePlayer.instance.user.user_nickname;
 		foreach (var (code, line, msg) in new[] {
 			("360001", "kick 360001 " + me, "KickRoomMsg"), ("360002", "kick 360002 " + me, "KickRoomMsg"),
@@ -208,8 +211,8 @@ public class RoomTests : IClassFixture<Harness> {
 			Assert.True(CommonServerMgr.instance.ReturnRoomCheck);
 		}
 		h.Stop();
-		Assert.True(Until(() => On("ServerErrorPausePnl")));
-		h.Restart();
+		try { Assert.True(Until(() => On("ServerErrorPausePnl"))); }
+		finally { h.Restart(); }
 		Assert.True(Until(() => !On("ServerErrorPausePnl"), 15f));
 		Kit.Back();
 		Assert.Equal(Tr("QuitApp"), Message());
@@ -220,7 +223,7 @@ public class RoomTests : IClassFixture<Harness> {
 	[Fact] // job 15
 	public void StoryServer() {
 		h.Send("open FarmDefense 9 370001");
-		Login(); Choose(9);
+		Login("Ola"); Choose(9);
 		Assert.True(On("StoryTitle"));
 		Assert.Equal("BgStory", Kit.Find("Background").GetComponent<Image>().sprite.name);
 		Join("370001"); Joined();

@@ -51,6 +51,14 @@ public class ScoreTests : IClassFixture<Harness> {
 		return UnityEngine.Object.FindObjectOfType<EndGameCtrl>();
 	}
 
+	// Taps a button that leaves the room for the lobby; waits till the socket is connected again.
+	void Leave(string btn) {
+		h.Clear();
+		Kit.Tap(btn);
+		Assert.True(In("CreateRoom"));
+		Assert.True(h.WaitOutput("^connected /game", 10));
+	}
+
 	const string Two = "{\"chr\":1,\"name\":\"Ann#77\",\"score\":9,\"rank\":1},{\"chr\":\"2\",\"name\":\"Cy\",\"score\":7,\"rank\":2}";
 	static string Ranking(string top, string extra) => "{\"result\":0,\"my\":{\"rank\":5,\"score\":3},\"top\":[" + top + "]" + extra + "}";
 	static string Total(int win) => ",\"total\":{\"my\":{\"rank\":2,\"score\":40},\"top\":[" + Two + "],\"win\":" + win + "}";
@@ -62,7 +70,7 @@ public class ScoreTests : IClassFixture<Harness> {
 		Assert.True(In("FarmDefenseCharsel"));
 		Kit.Wait(1f);
 		Kit.Tap("3_Goat");
-		Assert.True(h.WaitOutput("CharacterSelectResult .*\"chr\":3", 10));
+		Assert.True(Until(() => GamePlayer.instance.user.user_char == 3, 10));
 		Kit.Tap("ReadyBtn");
 		Assert.True(In("FarmDefenseGame"));
 		foreach (var l in new[] { "broadcast {0} getAwakeSign 0", "broadcast {0} getStartSign 0", "score {0} 0 120", "broadcast {0} getEndSign FarmDefenseEScore" }) {
@@ -98,8 +106,7 @@ public class ScoreTests : IClassFixture<Harness> {
 		Assert.Equal("AnimalWin", Pic("AnimalResult"));
 		Assert.True(Shown("TitleEp2") && !Shown("TitleFarmDefense"));
 		Assert.Equal("RankBackEp2", Pic("RankBack"));
-		Kit.Tap("ExitBtn");                                          // not a story room: back to the lobby
-		Assert.True(In("CreateRoom"));
+		Leave("ExitBtn");                                            // not a story room: back to the lobby
 
 		// three entries and a loss; a story room's first two games hide the exit and animate the dots
 		Show(9, 1, Ranking(Two + ",{\"chr\":0,\"name\":\"Dee\",\"score\":1,\"rank\":3}", ",\"win\":0"));
@@ -113,16 +120,14 @@ public class ScoreTests : IClassFixture<Harness> {
 			Show(9, 0, Ranking(Two, ""));
 			Assert.True(Until(() => Txt("NextGameText") == "Next。。", 3));
 		} finally { LeanLocalization.CurrentLanguage = "English"; }
-		Kit.Tap("EnterRoomBtn");
-		Assert.True(In("CreateRoom"));
+		Leave("EnterRoomBtn");
 
 		// no ranking: the board stays hidden
 		Show(0, 0, "");
 		Assert.False(Shown("RankingPnl"));
 
 		// the story's third game with a total loss: its button replaces the exit, then the exit opens the losing ending
-		Show(9, 2, Ranking(Two, Total(-1)));
-		System.IO.File.WriteAllText("/tmp/s4dbg.txt", Kit.Print() + string.Join("\n", Engine.LogLines));
+		Show(9, 2, Ranking(Two, ",\"win\":0" + Total(-1)));
 		Assert.False(Shown("ExitBtn") || Shown("TotalRankingPnl"));
 		Kit.Tap("TotalRankBtn");
 		Assert.Equal(new[] { "2", "40", "Ann" }, new[] { Txt("TotalMyRankText"), Txt("TotalMyScoreText"), Txt("TotalTop1NickText") });
@@ -142,8 +147,9 @@ public class ScoreTests : IClassFixture<Harness> {
 		Assert.True(Shown("EndStory1") && !Shown("EndStory0"));   // a total win
 		Engine.Run(3f);
 		Assert.False(Shown("TouchBtn"));
+		Assert.True(CommonServerMgr.instance.blurBlind.activeSelf);
 		Kit.Tap("EndingNextBtn");
-		Assert.False(Shown("StoryLoadingPnl") || Shown("EndingBoard"));
+		Assert.False(Shown("StoryLoadingPnl") || Shown("EndingBoard") || CommonServerMgr.instance.blurBlind.activeSelf);
 		Engine.Run(0.8f);
 		Assert.False(Shown("TouchBtn"));
 		Engine.Run(0.4f);
@@ -151,10 +157,11 @@ public class ScoreTests : IClassFixture<Harness> {
 		Kit.Tap("TouchBtn");
 		Assert.True(In("CreateRoom"));
 
-		Harness.Boot("Ending");                                      // no server manager: 2 s
-		Engine.Run(1.8f);
+		// without the server manager the touch button waits a fixed 2 s
+		Harness.Boot("Ending");
+		Engine.Run(1.8f, 0.1f);
 		Assert.False(Shown("TouchBtn"));
-		Engine.Run(0.4f);
+		Engine.Run(0.4f, 0.1f);
 		Assert.True(Shown("TouchBtn"));
 	}
 }

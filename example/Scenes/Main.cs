@@ -7,6 +7,7 @@ using static Kit;
 
 static partial class Scenes {
 	public static void Main() {
+		Localization();   // the LeanLocalization object (sprite phrases), kept like the managers
 		var socket = Managers();
 		var mgr = Obj("MainManagers", null, false);
 		var bm = Add<MainButtonManager>(mgr);
@@ -39,7 +40,9 @@ static partial class Scenes {
 		login.loading = Hidden(Img("Loading", o, "Loading").gameObject);
 		login.complete = Hidden(Img("Complete", o, "Complete").gameObject);
 
-		var select = Img("SelectLoginPnl", o, "SelectLoginPnl").gameObject;
+		GameObject select = null;
+		Btn("LoginMenuBtn", o, () => select.SetActive(true), "Other logins");   // back to the login choice
+		select = Img("SelectLoginPnl", o, "SelectLoginPnl").gameObject;
 		login.selectLogin = select;
 		var s = select.transform;
 		Btn("EmailMenuBtn", s, () => select.SetActive(false), "E-mail login");
@@ -100,6 +103,7 @@ static partial class Scenes {
 		var pc = Img("PWResetCanvas", c, "PWResetPnl").gameObject;
 		anim.pwresetPnlAni = Pop(pc, "pwreset");
 		anim.pwresetPnlAni.popSpd = 0.05f; // its first pop-down (PWReset.Start) starts at scale 0: a smaller step keeps it several ticks long
+		pc.transform.localScale = Vector3.zero;
 		var pw = Add<PWReset>(pc);
 		var p = pc.transform;
 		pw.pwresetCanvas = pc;
@@ -128,7 +132,7 @@ static partial class Scenes {
 		var qp = Img("QuitPnl", ec.transform, "QuitPnl").gameObject;
 		anim.quitPnlAni = Pop(qp, "quit");
 		err.quitImage = qp;
-		Txt("QuitText", qp.transform, "Quit the app?");
+		Add<Lean.Localization.LeanLocalizedText>(Txt("QuitText", qp.transform).gameObject).PhraseName = "QuitApp";
 		Btn("QuitOkBtn", qp.transform, err.QuiteApp, "Quit");
 		Btn("QuitCloseBtn", qp.transform, err.OffQuiteMessege, "Cancel");
 		qp.SetActive(false);

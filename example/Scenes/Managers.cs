@@ -39,11 +39,13 @@ static partial class Scenes {
 		for (int i = 0; i < 3; i++) csm.storyImg[i] = Img("Story" + i, csm.storyBoards[0].content, "Story" + i).gameObject;
 		csm.endStoryImg = new GameObject[2];
 		for (int i = 0; i < 2; i++) csm.endStoryImg[i] = Img("EndStory" + i, csm.storyBoards[1].content, "EndStory" + i).gameObject;
-		var blind = Add<EndingBlindControl>(Obj("BlurBlind", t, false));
+		// The blur blind lies over the ending story until its button closes the story panels and the blind.
+		var blind = Add<EndingBlindControl>(Obj("BlurBlind", st));
 		blind.StoryPnl = csm.storyNecxtLoadingPnl.gameObject;
 		blind.endingStoryPnl = csm.storyBoards[1].gameObject;
 		csm.blurBlind = blind.gameObject;
-		csm.endingNextBtn = Btn("EndingNextBtn", st, blind.OffStoryPnl, "Next").gameObject;
+		csm.endingNextBtn = Btn("EndingNextBtn", blind.transform, blind.OffStoryPnl, "Next").gameObject;
+		csm.endingNextBtn.GetComponent<Button>().onClick.AddListener(blind.OffBlind);
 		csm.endingNextBtn.SetActive(false);
 		csm.storyNecxtLoadingPnl.gameObject.SetActive(false);
 		csm.farmController = Obj("FarmController", t);
@@ -58,7 +60,8 @@ static partial class Scenes {
 		v.pnlNicknameBar = bar;
 		v.nickArrPos = Obj("NickArrPos", t).transform;
 		v.nickArrPos.localPosition = new Vector3(0, 250, 0);
-		Move(bar, v.nickArrPos.localPosition, "nick"); // RoomUiAniCtrl finds it by "nick"
+		var nickAnim = Move(nv, v.nickArrPos.localPosition, "nick"); // RoomUiAniCtrl finds it by "nick", also while the bar is hidden
+		nickAnim.moveObj = (RectTransform)bar.transform; nickAnim.backupStartPos = bar.transform.localPosition;
 		v.setBtn = Btn("SetBtn", bar.transform, v.onAccountUi, "Account").gameObject;
 		v.inputBlock = Obj("InputBlock", t, false);
 		var acc = Img("AccountPnl", t, "AccountPnl").gameObject;

@@ -238,13 +238,14 @@ namespace UnityEngine {
 		internal static void Step(float dt) {
 			frame++;
 			Time.Advance(dt);
-			while (posted.TryDequeue(out var a)) { try { a(); } catch (Exception ex) { LogException(ex); } }
 			keysNow.Clear(); keysNow.UnionWith(keysPending); keysPending.Clear();
 			var all = objects.ToArray();
 			foreach (var g in all) foreach (var c in g.components.ToArray())
 				if (c is MonoBehaviour mb && mb.awoken && !mb.started && !mb.destroyed && mb.isActiveAndEnabled) { mb.started = true; Call(mb, "Start"); }
+			// network events reach their handlers after Start, as a plug-in hands them out in its Update
+			while (posted.TryDequeue(out var a)) { try { a(); } catch (Exception ex) { LogException(ex); } }
 			Triggers();
-			foreach (var g in all) foreach (var c in g.components.ToArray())
+			foreach (var g in all.Reverse()) foreach (var c in g.components.ToArray())   // newest objects first
 				if (c is MonoBehaviour mb && mb.started && !mb.destroyed && mb.isActiveAndEnabled) Call(mb, "Update");
 			foreach (var i in invokes.ToArray()) {
 				if (!invokes.Contains(i) || Time.time < i.due) continue;

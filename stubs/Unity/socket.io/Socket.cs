@@ -19,7 +19,7 @@ namespace socket.io
 		public Uri Url { get; private set; }
 
 		SocketIO client;
-		bool closed, leaving;
+		bool closed, leaving, rejoining;
 		readonly Dictionary<string, Action<string>> handlers = new Dictionary<string, Action<string>>();
 		readonly Dictionary<SystemEvents, Action> sysHandlers = new Dictionary<SystemEvents, Action>();
 		readonly Dictionary<SystemEvents, Action<int>> sysIntHandlers = new Dictionary<SystemEvents, Action<int>>();
@@ -30,7 +30,13 @@ namespace socket.io
 			var s = new Socket { Url = new Uri(url) };
 			s.client = new SocketIO(UnityHost.Engine.Redirect(url), new SocketIOOptions { ReconnectionDelay = 500, ReconnectionDelayMax = 2000 });
 			s.client.OnAny((name, response) => s.Post(() => s.Dispatch(name, Payload(response))));
-			s.client.OnConnected += (o, e) => { s.Flush(); s.Post(() => s.Fire(SystemEvents.connect, 0)); };
+			s.client.OnConnected += (o, e) =>
+			{
+				bool quiet;
+				lock (s.pending) { quiet = s.rejoining; s.rejoining = false; }
+				s.Flush();
+				if (!quiet) s.Post(() => s.Fire(SystemEvents.connect, 0));
+			};
 			s.client.OnDisconnected += (o, reason) =>
 			{
 				s.Post(() => s.Fire(SystemEvents.disconnect, 0));
@@ -50,13 +56,13 @@ namespace socket.io
 
 		public void Off(string ev) { handlers.Remove(ev); }
 
-		// "disconnect" leaves: the connection is dropped (the server sees the player go), then made again as after a
-		// drop by the server (disconnect, connect, reconnect); emits in between wait for the new connection.
+		// "disconnect" leaves: the connection is dropped (the server sees the player go), then made again (disconnect,
+		// then reconnect; no new connect, the player has not signed in again); emits in between wait for it.
 		public void Emit(string ev)
 		{
 			if (ev == "disconnect")
 			{
-				lock (pending) leaving = true;
+				lock (pending) leaving = rejoining = true;
 				Start(true, true);
 			}
 			else
@@ -146,15 +152,18 @@ namespace socket.io
 		void Dispatch(string ev, string payload)
 		{
 			Action<string> h;
-			if (handlers.TryGetValue(ev, out h)) h(payload);
+			if (handlers.TryGetValue(ev, out h) && Alive(h)) h(payload);
 		}
 
 		void Fire(SystemEvents ev, int n)
 		{
 			Action a;
 			Action<int> ai;
-			if (sysHandlers.TryGetValue(ev, out a)) a();
-			if (sysIntHandlers.TryGetValue(ev, out ai)) ai(n);
+			if (sysHandlers.TryGetValue(ev, out a) && Alive(a)) a();
+			if (sysIntHandlers.TryGetValue(ev, out ai) && Alive(ai)) ai(n);
 		}
+
+		// A handler of a destroyed component is not called: events are handed out on its frames.
+		static bool Alive(Delegate d) => !(d.Target is UnityEngine.Object o) || o != null;
 	}
 }
