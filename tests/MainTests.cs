@@ -82,7 +82,7 @@ public class MainTests : IClassFixture<Harness> {
 		BootMain();
 		Login(fresh, "pass2");
 		Assert.True(Until(() => Shown("NickPnl")));
-		Assert.Equal("", Fld("NickField"));    // the part before '#' of the nick the service sent (none yet)
+		Assert.Equal(fresh.Split('@')[0], Fld("NickField"));    // the name the service sent for an account with no nickname
 		Assert.Equal("Main", Engine.ActiveSceneName);
 	}
 

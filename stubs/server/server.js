@@ -86,7 +86,7 @@ function account(path, f) {
 			const a = accounts.get(id);
 			if (!a || a.pw !== pw) return { code: 1, nick: '', type: 0 };
 			if (idConnected(id)) return { code: 6, nick: '', type: 0 };
-			return { code: 0, nick: a.nick, type: a.nick ? 1 : 0 };
+			return { code: 0, nick: a.nick || id.split('@')[0], type: a.nick ? 1 : 0 };   // no nickname yet: a name to start from
 		}
 		case '/get_nickname':
 			return { code: 0, nick: 'Guest#' + (++guestNo) };
