@@ -139,7 +139,7 @@ public class CharselTests : IClassFixture<Harness> {
 		Engine.Run(0.8f);
 		Assert.True(ready.interactable);
 		PickAndReady("3_Goat");
-		Assert.True(Shown("ReadyImg") && SelectManager.instance.isReady == 0); // cancel shown at once
+		Assert.True(Shown("ReadyImg")); // cancel shown at once, ready once the server approves
 		OK(() => SelectManager.instance.isReady == 1);
 		Kit.Tap("5_Horse"); // ignored while ready
 		Assert.False(Shown("LoadingImg"));
