@@ -19,7 +19,7 @@ namespace socket.io
 		public Uri Url { get; private set; }
 
 		SocketIO client;
-		bool closed, leaving, rejoining;
+		bool closed, leaving;
 		readonly Dictionary<string, Action<string>> handlers = new Dictionary<string, Action<string>>();
 		readonly Dictionary<SystemEvents, Action> sysHandlers = new Dictionary<SystemEvents, Action>();
 		readonly Dictionary<SystemEvents, Action<int>> sysIntHandlers = new Dictionary<SystemEvents, Action<int>>();
@@ -33,7 +33,7 @@ namespace socket.io
 			s.client.OnConnected += (o, e) =>
 			{
 				bool quiet;
-				lock (s.pending) { quiet = s.rejoining; s.rejoining = false; }
+				lock (s.pending) quiet = s.leaving;   // back after a leave: no new sign-in
 				s.Flush();
 				if (!quiet) s.Post(() => s.Fire(SystemEvents.connect, 0));
 			};
@@ -62,7 +62,7 @@ namespace socket.io
 		{
 			if (ev == "disconnect")
 			{
-				lock (pending) leaving = rejoining = true;
+				lock (pending) leaving = true;
 				Start(true, true);
 			}
 			else
