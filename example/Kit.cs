@@ -162,8 +162,13 @@ public static class Kit {
 
 	// Runs frames in real time, so that the server's answers arrive meanwhile.
 	public static void Wait(float seconds) {
+		Engine.RunUntil(() => Engine.QuitRequested, seconds, FrameTime(), true);
+	}
+
+	// One frame's time at Application.targetFrameRate (30 frames a second when it is not set).
+	public static float FrameTime() {
 		int fps = Application.targetFrameRate;
-		Engine.RunUntil(() => Engine.QuitRequested, seconds, 1f / (fps > 0 ? fps : 30), true);
+		return 1f / (fps > 0 ? fps : 30);
 	}
 
 	// ---- the screen ----

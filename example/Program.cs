@@ -33,12 +33,12 @@ The name in type may be written in double quotes when it holds spaces.";
 		}) { IsBackground = true };
 		reader.Start();
 		Engine.Start(args.Length > 0 ? args[0] : null);
-		Engine.Step(Dt());
+		Engine.Step(Kit.FrameTime());
 		Console.Write(Kit.Print());
 		var clock = Stopwatch.StartNew();
 		bool quit = false;
 		while (!quit && !Engine.QuitRequested) {
-			float dt = Dt();
+			float dt = Kit.FrameTime();
 			double next = clock.Elapsed.TotalSeconds + dt;
 			Engine.Step(dt);
 			while (!quit && !Engine.QuitRequested && lines.TryDequeue(out string line)) {
@@ -55,11 +55,6 @@ The name in type may be written in double quotes when it holds spaces.";
 		lock (Engine.Records) foreach (var r in Engine.Records) Console.WriteLine("> " + r);
 		Console.WriteLine("(quit)");
 		return 0;
-	}
-
-	static float Dt() {
-		int fps = Application.targetFrameRate;
-		return 1f / (fps > 0 ? fps : 30);
 	}
 
 	// A name: the next word, or a double-quoted run of words.
