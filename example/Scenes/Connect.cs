@@ -18,20 +18,7 @@ static partial class Scenes {
 		// ---- CommonServerMgr: server error pause, and the quit question that Back opens ----
 		var cm = Obj("CommonServerMgr");
 		var csm = Add<CommonServerMgr>(cm);
-		var t = cm.transform;
-		csm.serverErrorPausePnl = Obj("ServerErrorPausePnl", t, false);
-		Txt("ServerErrorPauseText", csm.serverErrorPausePnl.transform, "Reconnecting...");
-		csm.errorinputBlock = Obj("ErrorInputBlock", t, false);
-		var pop = Img("ErrorPopup", t, "ErrorPopup");
-		pop.transform.localScale = Vector3.zero;
-		csm.errorpopup = Pop(pop.gameObject, "errorpopup");
-		var pt = pop.transform;
-		csm.errorTxt = Txt("ErrorTxt", pt); csm.returnTxt = Txt("ReturnTxt", pt);
-		csm.returnRoomBtn = Btn("ReturnRoomBtn", pt, csm.ReturnRoomScene, "Yes").gameObject;
-		csm.returnStartBtn = Btn("ReturnStartBtn", pt, csm.LogOut, "Yes").gameObject;
-		csm.appQuitBtn = Btn("QuitAppBtn", pt, csm.AppQuitBtn, "Yes").gameObject;
-		csm.returnNoBtn = Btn("ReturnNoBtn", pt, csm.closeErrorBtn, "No").gameObject;
-		foreach (var g in new[] { csm.errorTxt.gameObject, csm.returnTxt.gameObject, csm.returnRoomBtn, csm.returnStartBtn, csm.appQuitBtn, csm.returnNoBtn }) g.SetActive(false);
+		ErrorPopup(csm);
 
 		// ---- the screen ----
 		var canvas = Obj("ConnectCanvas");

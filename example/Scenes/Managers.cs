@@ -6,6 +6,26 @@ using UnityEngine.UI;
 using static Kit;
 
 static partial class Scenes {
+	// CommonServerMgr's server error pause panel, input block and error popup with its hidden texts and answer buttons
+	// (Main's managers and the Connect scene's).
+	static void ErrorPopup(CommonServerMgr csm) {
+		var t = csm.transform;
+		var pause = Obj("ServerErrorPausePnl", t, false);
+		Txt("ServerErrorPauseText", pause.transform, "Reconnecting...");
+		csm.serverErrorPausePnl = pause;
+		csm.errorinputBlock = Obj("ErrorInputBlock", t, false);
+		var pop = Img("ErrorPopup", t, "ErrorPopup");
+		csm.errorpopup = Pop(pop.gameObject, "errorpopup");
+		pop.transform.localScale = Vector3.zero;
+		var pt = pop.transform;
+		csm.errorTxt = Txt("ErrorTxt", pt); csm.returnTxt = Txt("ReturnTxt", pt);
+		csm.returnRoomBtn = Btn("ReturnRoomBtn", pt, csm.ReturnRoomScene, "Yes").gameObject;
+		csm.returnStartBtn = Btn("ReturnStartBtn", pt, csm.LogOut, "Yes").gameObject;
+		csm.appQuitBtn = Btn("AppQuitBtn", pt, csm.AppQuitBtn, "Yes").gameObject;
+		csm.returnNoBtn = Btn("ReturnNoBtn", pt, csm.closeErrorBtn, "No").gameObject;
+		foreach (var g in new[] { csm.errorTxt.gameObject, csm.returnTxt.gameObject, csm.returnRoomBtn, csm.returnStartBtn, csm.appQuitBtn, csm.returnNoBtn }) g.SetActive(false);
+	}
+
 	// Builds the three roots (inactive while filled; CommonServerMgr and NicknameViewer are switched on at the end).
 	// Returns the socket object, which stays inactive until a login switches it on.
 	public static GameObject Managers() {
@@ -15,21 +35,7 @@ static partial class Scenes {
 		var t = cm.transform;
 		csm.scrrenDoor = Img("ScreenDoor", t, "ScreenDoor").gameObject;
 		csm.scrrenDoor.SetActive(false);
-		var pause = Obj("ServerErrorPausePnl", t, false);
-		Txt("ServerErrorPauseText", pause.transform, "Reconnecting...");
-		csm.serverErrorPausePnl = pause;
-		csm.errorinputBlock = Obj("ErrorInputBlock", t, false);
-		var pop = Img("ErrorPopup", t, "ErrorPopup");
-		csm.errorpopup = Pop(pop.gameObject, "errorpopup");
-		pop.transform.localScale = Vector3.zero;
-		var pt = pop.transform;
-		csm.errorTxt = Txt("ErrorTxt", pt); csm.errorTxt.gameObject.SetActive(false);
-		csm.returnTxt = Txt("ReturnTxt", pt); csm.returnTxt.gameObject.SetActive(false);
-		csm.returnRoomBtn = Btn("ReturnRoomBtn", pt, csm.ReturnRoomScene, "Yes").gameObject;
-		csm.returnStartBtn = Btn("ReturnStartBtn", pt, csm.LogOut, "Yes").gameObject;
-		csm.appQuitBtn = Btn("AppQuitBtn", pt, csm.AppQuitBtn, "Yes").gameObject;
-		csm.returnNoBtn = Btn("ReturnNoBtn", pt, csm.closeErrorBtn, "No").gameObject;
-		foreach (var b in new[] { csm.returnRoomBtn, csm.returnStartBtn, csm.appQuitBtn, csm.returnNoBtn }) b.SetActive(false);
+		ErrorPopup(csm);
 		// Story loading panel: board 0 holds the story of each game (by selectGame), board 1 the endings (0 lose, 1 win).
 		csm.storyNecxtLoadingPnl = Img("StoryLoadingPnl", t, "LoadingBack0");
 		var st = csm.storyNecxtLoadingPnl.transform;
