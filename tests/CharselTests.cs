@@ -12,7 +12,8 @@ using static Flow;
 // The way in, shared with GameTests.
 public static class Flow {
 	static int room = 300000 + new System.Random().Next(90000);
-	public static void OK(Func<bool> c, float s = 20) => Assert.True(Engine.RunUntil(c, s));
+	public static bool Until(Func<bool> c, float s = 20) => Engine.RunUntil(c, s);
+	public static void OK(Func<bool> c, float s = 20) => Assert.True(Until(c, s));
 	public static void Out(Harness h, string re, float s = 10) => Assert.True(h.WaitOutput(re, s), re);
 	public static bool Shown(string n) => Kit.Find(n) != null;
 	public static string Txt(string n) => Kit.Find(n).GetComponent<Text>().text;

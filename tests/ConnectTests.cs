@@ -7,13 +7,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityHost;
 using Xunit;
+using static Flow;
 
 public class ConnectTests : IClassFixture<Harness> {
 	readonly Harness h;
 	public ConnectTests(Harness h) { this.h = h; }
 
 	static ConnectManager M => ConnectManager.instance;
-	static bool Until(Func<bool> c, float s = 20) => Engine.RunUntil(c, s);
 	static void Connected() { Harness.Boot("Connect"); Assert.True(Until(() => M.connect)); }
 
 	// The built example as a child process (AppQuit kills its process); stdin stays open, so only the app ends it.

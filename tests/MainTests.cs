@@ -10,16 +10,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityHost;
 using Xunit;
+using static Flow;
 
 public class MainTests : IClassFixture<Harness> {
 	readonly Harness h;
 	public MainTests(Harness h) { this.h = h; }
 
-	static bool Shown(string n) => Kit.Find(n) != null;
-	static string Txt(string n) => Kit.Find(n).GetComponent<Text>().text;
 	static string Fld(string n) => Kit.Find(n).GetComponent<InputField>().text;
 	static bool Outlined(string n) => Kit.Find(n).GetComponent<Outline>().enabled;
-	static bool Until(Func<bool> c, float s = 20) => Engine.RunUntil(c, s);
 	static bool InRoom() => Until(() => Engine.ActiveSceneName == "CreateRoom");
 	static string NewMail() => "u" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@farm.com";
 

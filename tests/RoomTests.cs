@@ -6,39 +6,37 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityHost;
 using Xunit;
+using static Flow;
 
 public class RoomTests : IClassFixture<Harness> {
 	readonly Harness h;
 	public RoomTests(Harness h) { this.h = h; }
 
 	static bool Until(Func<bool> c, float s = 10f) => Engine.RunUntil(c, s);
-	static bool On(string name) => Kit.Find(name) != null;
-	static string Tr(string k) => LeanLocalization.GetTranslationText(k);
-	static string Text(string name) => Kit.Find(name).GetComponent<Text>().text;
 	static RoomManager Rm => UnityEngine.Object.FindObjectOfType<RoomManager>();
-	static bool PopupUp(string name) => On(name) && Kit.Find(name).transform.localScale == Vector3.one;
+	static bool PopupUp(string name) => Shown(name) && Kit.Find(name).transform.localScale == Vector3.one;
 
 	// The local nickname login ("#test#" opens it) with that nickname; ends at CreateRoom's server choice.
 	static void Login(string nick, bool boot = true) {
 		if (boot) Harness.Boot("Main"); else Engine.Start("Main");
 		Kit.Tap("EmailMenuBtn"); Kit.Type("EmailField", "#test#"); Kit.Tap("LoginBtn");
-		Assert.True(Until(() => On("LocalNickField")));
+		Assert.True(Until(() => Shown("LocalNickField")));
 		Kit.Type("LocalNickField", nick); Kit.Tap("LocalLoginBtn"); Kit.Tap("Server0Btn");
 		Assert.True(Until(() => Engine.ActiveSceneName == "CreateRoom" && PopupUp("SelectPopup")));
 	}
 
 	static void Choose(int server) {
 		Kit.Tap("Server" + server);
-		Assert.True(Until(() => !On("SelectPnl") && Rm.roomUi.localPosition == Vector3.zero));
+		Assert.True(Until(() => !Shown("SelectPnl") && Rm.roomUi.localPosition == Vector3.zero));
 	}
 
 	static void Join(string code) { Kit.Type("RoomCodeInput", code); Kit.Tap("EnterBtn"); }
-	static void Joined() => Assert.True(Until(() => On("PrevBtn") && On("LoadingAnim")));
+	static void Joined() => Assert.True(Until(() => Shown("PrevBtn") && Shown("LoadingAnim")));
 
 	// The lobby's error popup: its text, then closed again.
 	static string LobbyError() {
 		Assert.True(Until(() => PopupUp("RoomErrorPnl"), 20f));
-		string t = Text("RoomErrorTxt");
+		string t = Txt("RoomErrorTxt");
 		Kit.Tap("RoomErrorCloseBtn");
 		Assert.True(Until(() => !PopupUp("RoomErrorPnl") && Rm.inCode.interactable));
 		return t;
@@ -47,7 +45,7 @@ public class RoomTests : IClassFixture<Harness> {
 	// The managers' popup (CommonServerMgr): the shown message.
 	static string Message() {
 		Assert.True(Until(() => PopupUp("ErrorPopup")));
-		return On("ErrorTxt") ? Text("ErrorTxt") : Text("ReturnTxt");
+		return Shown("ErrorTxt") ? Txt("ErrorTxt") : Txt("ReturnTxt");
 	}
 
 	[Fact] // issue 3
@@ -69,7 +67,7 @@ public class RoomTests : IClassFixture<Harness> {
 		Kit.Tap("Server3");
 		Assert.Equal(Tr("GateWayServerErr"), LobbyError());
 		Choose(4);
-		Assert.True(On("TitleEp2") && !On("TitleFarmDefense"));
+		Assert.True(Shown("TitleEp2") && !Shown("TitleFarmDefense"));
 		Assert.Equal("BgEp2", Kit.Find("Background").GetComponent<Image>().sprite.name);
 		var nv = NicknameViewer.instance;
 		Assert.True(Until(() => nv.pnlNicknameBar.transform.localPosition == nv.nickArrPos.localPosition));
@@ -126,12 +124,12 @@ public class RoomTests : IClassFixture<Harness> {
 		h.Send("open FarmDefense 0 340001");
 		Login("Kim"); Choose(0);
 		Kit.Tap("GameSelectBtn");
-		Assert.True(Until(() => On("SelectPnl")));
+		Assert.True(Until(() => Shown("SelectPnl")));
 		Assert.Equal(-1095f, Rm.roomUi.localPosition.x);
 		Assert.Equal(-1, GamePlayer.instance.selectGame);
 		Assert.True(h.WaitOutput("^disconnected ", 10));
 		Until(() => false, 2f);
-		Assert.True(On("SelectPnl"));   // leaving does not choose the server again when the socket comes back
+		Assert.True(Shown("SelectPnl"));   // leaving does not choose the server again when the socket comes back
 		Login("Lou"); Choose(0); Join("340001"); Joined();
 		Kit.Back();
 		Assert.Equal(Tr("WillExit"), Message());
@@ -141,7 +139,7 @@ public class RoomTests : IClassFixture<Harness> {
 		Assert.Equal(Tr("WillExit"), Message());
 		Kit.Tap("ReturnRoomBtn");
 		Assert.True(h.WaitOutput("^disconnected ", 10));
-		Assert.True(Until(() => On("RoomCodeInput") && !On("PrevBtn") && !On("SelectPnl")));
+		Assert.True(Until(() => Shown("RoomCodeInput") && !Shown("PrevBtn") && !Shown("SelectPnl")));
 		PlayerPrefs.SetString("autoID", "a@b.c"); PlayerPrefs.SetString("autoPW", "pw");
 		Kit.Tap("SetBtn"); Kit.Tap("LogoutBtn");
 		Assert.Equal(Tr("TryLogOut"), Message());
@@ -179,16 +177,16 @@ public class RoomTests : IClassFixture<Harness> {
 		Login("Bo"); Choose(0); Join("350001"); Joined();
 		h.Send("broadcast 350001 0 SelChar");
 		Assert.True(Until(() => Engine.ActiveSceneName == "FarmDefenseCharsel"));
-		Assert.False(On("ScreenDoor"));
+		Assert.False(Shown("ScreenDoor"));
 		Kit.Wait(0.5f);
 		Kit.Tap("3_Goat");
 		Assert.True(h.WaitOutput(@"CharacterSelectResult \{""result"":0,""chr"":3", 10));
 		h.Send("broadcast 350001 0 Game");   // the headset starts; the phone comes back into the game scene
 		Engine.Reset();
 		Login("Bo", false); Kit.Tap("Server0");
-		Assert.True(Until(() => Engine.ActiveSceneName == "FarmDefenseGame" && On("PhonePanel")));
+		Assert.True(Until(() => Engine.ActiveSceneName == "FarmDefenseGame" && Shown("PhonePanel")));
 		h.Send("broadcast 350001 getStartSign 0");
-		Assert.True(Until(() => !On("PhonePanel")));
+		Assert.True(Until(() => !Shown("PhonePanel")));
 		h.Send("broadcast 350001 0 SelChar");
 		Assert.True(Until(() => Engine.ActiveSceneName == "FarmDefenseCharsel"));
 		Assert.True(CommonServerMgr.instance.scrrenDoor.activeSelf);
@@ -207,13 +205,13 @@ public class RoomTests : IClassFixture<Harness> {
 			Join(code); Joined();
 			h.Send(line);
 			Assert.Equal(Tr(msg), Message());
-			Assert.True(Until(() => !PopupUp("ErrorPopup") && On("RoomCodeInput") && !On("PrevBtn")));
+			Assert.True(Until(() => !PopupUp("ErrorPopup") && Shown("RoomCodeInput") && !Shown("PrevBtn")));
 			Assert.True(CommonServerMgr.instance.ReturnRoomCheck);
 		}
 		h.Stop();
-		try { Assert.True(Until(() => On("ServerErrorPausePnl"))); }
+		try { Assert.True(Until(() => Shown("ServerErrorPausePnl"))); }
 		finally { h.Restart(); }
-		Assert.True(Until(() => !On("ServerErrorPausePnl"), 15f));
+		Assert.True(Until(() => !Shown("ServerErrorPausePnl"), 15f));
 		Kit.Back();
 		Assert.Equal(Tr("QuitApp"), Message());
 		Kit.Tap("AppQuitBtn");
@@ -224,14 +222,14 @@ public class RoomTests : IClassFixture<Harness> {
 	public void StoryServer() {
 		h.Send("open FarmDefense 9 370001");
 		Login("Ola"); Choose(9);
-		Assert.True(On("StoryTitle"));
+		Assert.True(Shown("StoryTitle"));
 		Assert.Equal("BgStory", Kit.Find("Background").GetComponent<Image>().sprite.name);
 		Join("370001"); Joined();
 		h.Send("emit 370001 switch_game {\"game_index\":7}");
 		h.Send("emit 370001 set_user_index {\"idx\":2}");
-		Assert.True(Until(() => GamePlayer.instance.idx == 2 && On("StoryLoadingPnl")));
+		Assert.True(Until(() => GamePlayer.instance.idx == 2 && Shown("StoryLoadingPnl")));
 		Assert.Equal(1, GamePlayer.instance.selectGame);
 		Assert.Equal("LoadingBack1", CommonServerMgr.instance.storyNecxtLoadingPnl.sprite.name);
-		Assert.True(On("Story1"));
+		Assert.True(Shown("Story1"));
 	}
 }

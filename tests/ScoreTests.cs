@@ -9,15 +9,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityHost;
 using Xunit;
+using static Flow;
 
 public class ScoreTests : IClassFixture<Harness> {
 	readonly Harness h;
 	public ScoreTests(Harness h) { this.h = h; }
 
-	static bool Shown(string n) => Kit.Find(n) != null;
-	static string Txt(string n) => Kit.Find(n).GetComponent<Text>().text;
 	static string Pic(string n) => Kit.Find(n).GetComponent<Image>().sprite.name;
-	static bool Until(Func<bool> c, float s = 20) => Engine.RunUntil(c, s);
 	static bool In(string scene) => Until(() => Engine.ActiveSceneName == scene);
 
 	// Logs in by e-mail as "Bob#<code>", chooses the server and joins a fresh room <code> there.
