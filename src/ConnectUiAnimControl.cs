@@ -105,6 +105,7 @@ public class ConnectUiAnimControl : MonoBehaviour
         }
 
         Action action = () => {
+            clickblock.SetActive(false);
         };
 
         connectPnlAnim.executeMethodAfterMove(action ,false, true);

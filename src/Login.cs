@@ -103,6 +103,8 @@ public class Login : MonoBehaviour
         switch (CommonServerMgr.instance.serverType)
         {
             case 0:
+                GamePlayer.instance.user.user_nickname = SocketIO.GetComponent<SocketIOComponent>().nickname;
+                NicknameViewer.instance.setNickname(GamePlayer.instance.user.user_nickname);
                 StartCoroutine(CompleteSceneChange());
                 break;
             case 1:

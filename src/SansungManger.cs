@@ -38,6 +38,7 @@ public class SansungManger : MonoBehaviour
     public float wallHealth;
 
     public SansungIconControl iconControl;
+    public SansungBullet bullet;
 
     public SansungChrAnimControl stateAnim;
     public IEnumerator corStunDeley;
@@ -263,6 +264,7 @@ public class SansungManger : MonoBehaviour
     {
         readyPnl.SetActive(false);
         sansungAnim.GaugeLoading();
+        bullet.StartFireBullet(iconControl.sansungTarget.localPosition);
     }
 
     /// <summary>
@@ -274,6 +276,7 @@ public class SansungManger : MonoBehaviour
         gameEnd = true;
         StopAllCoroutines();
         iconControl.StopAllCoroutines();
+        bullet.StopFireBullet();
 
         stateAnim.OffMoveAnim();
         sansungAnim.readyPopup.transform.localScale = Vector3.zero;

@@ -102,6 +102,7 @@ public class ConnectTests : IClassFixture<Harness> {
 		Assert.True(h.WaitOutput("left room 314159", 10));
 		Assert.True(Until(() => cp.localPosition == Vector3.zero && !M.connectUiAnim.connectPnlAnim.isMovingOn));
 		Assert.Equal(-1, PlayerManager.instance.idx);
+		Assert.False(M.connectUiAnim.clickblock.activeSelf);
 
 		// DPDefense room: the deokpo panel
 		h.Send("open DPDefense 0 271828");

@@ -155,6 +155,13 @@ public class MainTests : IClassFixture<Harness> {
 		Kit.Tap("Server0Btn");
 		Assert.True(InRoom());
 		Assert.True(GameObject.Find("SocketIOComponent").GetComponent<SocketIOComponent>().connect);
+		Assert.Equal("Farmer1", Txt("NicknameText"));
+		h.Send("open FarmDefense 0 410001");
+		Assert.True(Until(() => Shown("SelectPopup") && Kit.Find("SelectPopup").transform.localScale == Vector3.one));
+		Kit.Tap("Server0");
+		Assert.True(Until(() => !Shown("SelectPnl") && UnityEngine.Object.FindObjectOfType<RoomManager>().roomUi.localPosition == Vector3.zero));
+		Kit.Type("RoomCodeInput", "410001"); Kit.Tap("EnterBtn");
+		Assert.True(h.WaitOutput(@"<- ConnectRoom .*""name"":""Farmer1""", 10));
 
 		BootMain();
 		Login("#test#", "");

@@ -86,7 +86,7 @@ public class SmallPartsTests {
 		img.gameObject.SetActive(false);
 		Assert.False(img.enabled || img.GetComponent<Button>().enabled);
 
-		// SansungBullet (started as the game's scene event would): from the target up to the "Gauge" collider,
+		// SansungBullet (started as SansungManger.StartSign starts it): from the target up to the "Gauge" collider,
 		// hidden on the hit, again 0.5 s later, until stopped
 		var gauge = Kit.Add<BoxCollider2D>(Kit.Obj("Gauge"));
 		gauge.tag = "Gauge"; gauge.size = new Vector2(200, 100); gauge.transform.localPosition = new Vector3(0, 300, 0);

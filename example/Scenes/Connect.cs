@@ -125,8 +125,9 @@ static partial class Scenes {
 		nc.nickChangePnl.SetActive(false);
 		nc.nickNameClick = Btn("NickNameBtn", c, () => u.nicknameAnim.btn_setActive_popUp(nc.nickChangePnl), "Nickname");
 
-		u.clickblock = Obj("ClickBlock", c, false);
-		Add<Image>(u.clickblock);                 // transparent: catches taps during the slides
+		u.clickblock = Img("ClickBlock", c, "ClickBlock").gameObject;   // see-through: catches taps during the slides
+		u.clickblock.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+		u.clickblock.SetActive(false);
 	}
 
 	// One game's panel: its title (shown when the slide ends) and the room exit button.

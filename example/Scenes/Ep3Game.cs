@@ -12,15 +12,6 @@ class LaneTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
 	public void OnPointerUp(PointerEventData e) { SansungManger.instance.ClickButtonUp(lane); }
 }
 
-// Nothing in the scripts starts the bullet: as the scene's event does, it fires from the wall target while the game
-// runs (the ready panel hidden) and stops when the ready panel shows again.
-class BulletEvent : MonoBehaviour {
-	public SansungBullet bullet;
-	public Transform from;
-	void OnEnable() { if (bullet && bullet.isActiveAndEnabled) bullet.StopFireBullet(); }
-	void OnDisable() { if (bullet && bullet.isActiveAndEnabled) bullet.StartFireBullet(from.localPosition); }
-}
-
 static partial class Scenes {
 	public static void Ep3Game() {
 		var holder = PrefabHolder();
@@ -81,14 +72,13 @@ static partial class Scenes {
 		sbu.bulletImg = Kit.Add<Image>(bullet);
 		sbu.bulletImg.sprite = Kit.Spr("Bullet");
 		sbu.bulletImg.enabled = false;
+		sm.bullet = sbu;
 		Kit.Add<BoxCollider2D>(bullet).size = new Vector2(10, 10);
 		var gauge = Kit.Add<BoxCollider2D>(Place("Gauge", 0, 800).gameObject);   // the wall gauge the bullet hits
 		gauge.tag = "Gauge"; gauge.size = new Vector2(200, 100);
 
 		// ready panel with its popup; end popup
 		sm.readyPnl = Kit.Obj("ReadyPnl", r);
-		var fire = Kit.Add<BulletEvent>(sm.readyPnl);
-		fire.bullet = sbu; fire.from = ic.sansungTarget;
 		var readyPop = Kit.Img("ReadyPopup", sm.readyPnl.transform, "Ep3Ready").gameObject;
 		readyPop.transform.localScale = Vector3.zero;
 		sa.readyPopup = Kit.Pop(readyPop, "ready");
