@@ -45,12 +45,13 @@ static partial class Scenes {
 		for (int i = 0; i < 3; i++) csm.storyImg[i] = Img("Story" + i, csm.storyBoards[0].content, "Story" + i).gameObject;
 		csm.endStoryImg = new GameObject[2];
 		for (int i = 0; i < 2; i++) csm.endStoryImg[i] = Img("EndStory" + i, csm.storyBoards[1].content, "EndStory" + i).gameObject;
-		// The blur blind lies over the ending story until its button closes the story panels and the blind.
-		var blind = Add<EndingBlindControl>(Obj("BlurBlind", st));
+		// The blur blind lies over the first ending story until the Next button beside it closes the story panels and
+		// the blind; nothing shows the blind again, so the button stays outside it for later endings.
+		var blind = Add<EndingBlindControl>(Img("BlurBlind", st, "BlurBlind").gameObject);
 		blind.StoryPnl = csm.storyNecxtLoadingPnl.gameObject;
 		blind.endingStoryPnl = csm.storyBoards[1].gameObject;
 		csm.blurBlind = blind.gameObject;
-		csm.endingNextBtn = Btn("EndingNextBtn", blind.transform, blind.OffStoryPnl, "Next").gameObject;
+		csm.endingNextBtn = Btn("EndingNextBtn", st, blind.OffStoryPnl, "Next").gameObject;
 		csm.endingNextBtn.GetComponent<Button>().onClick.AddListener(blind.OffBlind);
 		csm.endingNextBtn.SetActive(false);
 		csm.storyNecxtLoadingPnl.gameObject.SetActive(false);

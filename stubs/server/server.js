@@ -5,10 +5,12 @@
 // Console (stdin, one line each; the headset's part):
 //   open <game> <server> [code]     open a room (game FarmDefense|FarmEp2|FarmEp3|MSDefense|DPDefense),
 //                                   prints `room <code> opened`; code = six digits, random if not given
-//   emit <code> <event> <json>      send any event with a JSON payload to every phone in the room
+//   emit <code> <event> <json>      send any event with a JSON payload to every phone in the room;
+//                                   switch_game {game_index} also sets the game a story room plays
 //   broadcast <code> <method|0> <scene|0>  ReceiveBroadcast / receive_broadcast {method, scene};
 //                                   scene *SelChar* -> CharSelect, *Score* -> Score, *Game* -> Playing
 //   score <code> <name|idx> <n>     store the phone's score, send it GetScore / update_score_result {score}
+//                                   (in a story room: GetScore in its FarmDefense game, else update_score_result)
 //   win <code> <0|1>                the `win` field of get_ranking_result
 //   kick <code> <name>              PlayerKicked / player_kicked {}, seat removed, name refused later
 //   close <code>                    RoomDestroyed / room_destroyed {}, room removed
@@ -28,7 +30,7 @@
 //   CharacterSelectConfirm / character_select_confirm {ready} -> ..Result {result 0}; all ready ->
 //     ClientPlayReady / client_play_ready {} to the room
 //   get_ranking {room_number} -> get_ranking_result {result 0, my {rank, score}, top [{chr, name, score, rank}],
-//     win?, total? (server 9: same shape over all games, win 1|-1)}
+//     win?, total? (server 9, after its last game: same shape over all games, win 1|-1)}
 //   NeedGameData {"": game} -> GetGameData {GameData}; RequestBroadcast / request_broadcast {method, scene} ->
 //     ReceiveBroadcast / receive_broadcast to the room; "disconnect" (or a dropped socket) leaves the room.
 const http = require('http');
@@ -36,7 +38,8 @@ const readline = require('readline');
 const { Server } = require('socket.io');
 
 const port = parseInt(process.argv[2] || '3000', 10);
-const SERVERS = [0, 6, 9, 4, 7, 5, 8];           // GameName's server numbers
+const GAMES = [[0, 6, 9], [4, 7], [5, 8]];       // GameName's server numbers of each game (FarmDefense, Ep2, Ep3)
+const SERVERS = GAMES.flat();
 const SNAKE_GAMES = ['FarmEp2', 'FarmEp3', 'MSDefense', 'DPDefense'];
 const PHASE = { Init: 0, CharSelect: 1, Playing: 2, Score: 3 };
 const PHASE_NAMES = ['Init', 'CharSelect', 'Playing', 'Score'];
@@ -288,7 +291,7 @@ function onConnection(sock) {
 		const p = room.phones.find((o) => o.sock === sock);
 		const out = Object.assign({ result: 0 }, rankingOf(room.phones, p, 'score'));
 		if (room.win !== null) out.win = room.win;
-		if (room.server === 9) {
+		if (room.server === 9 && room.story === 2) {
 			out.total = rankingOf(room.phones, p, 'total');
 			if (room.win !== null) out.total.win = room.win ? 1 : -1;
 		}
@@ -344,7 +347,7 @@ function command(line) {
 			if (!/^\d{6}$/.test(code) || rooms.has(code)) return log(`bad or used code ${code}`);
 			const server = parseInt(w[2], 10);
 			rooms.set(code, { code, game: w[1], server, camel: !SNAKE_GAMES.includes(w[1]) || server === 9,
-				phones: [], gone: new Map(), kicked: new Set(), phase: PHASE.Init, win: null });
+				phones: [], gone: new Map(), kicked: new Set(), phase: PHASE.Init, win: null, story: 0 });
 			return log(`room ${code} opened`);
 		}
 		case 'emit': {
@@ -352,6 +355,7 @@ function command(line) {
 			const text = line.trim().split(/\s+/).slice(3).join(' ') || '{}';
 			let data;
 			try { data = JSON.parse(text); } catch (e) { return log(`bad json ${text}`); }
+			if (w[2] === 'switch_game') room.story = GAMES.findIndex((g) => g.includes(num(data.game_index, -1)));
 			return toRoom(room, w[2], data);
 		}
 		case 'broadcast': {
@@ -367,7 +371,8 @@ function command(line) {
 			const n = num(w[3], 0);
 			p.total += n - p.score;
 			p.score = n;
-			return send(p.sock, ev(room.camel, 'GetScore', 'update_score_result'), { score: String(n) });
+			const camel = room.server === 9 ? room.story === 0 : room.camel;
+			return send(p.sock, ev(camel, 'GetScore', 'update_score_result'), { score: String(n) });
 		}
 		case 'win':
 			if (!needRoom()) return;
