@@ -36,16 +36,20 @@ static partial class Scenes {
 		foreach (var o in new[] { da.markerAnim[0], da.markerAnim[1], da.spdTAnim, dm.spdUpBtn.gameObject, dm.spdDownBtn.gameObject, icon })
 			o.SetActive(false);
 
-		// ready panel with its popup; end popup
-		dm.readyPnl = Kit.Obj("ReadyPnl", r);
-		var readyPop = Kit.Img("ReadyPopup", dm.readyPnl.transform, "Ep2Ready").gameObject;
-		readyPop.transform.localScale = Vector3.zero;
-		da.readyAnim = Kit.Pop(readyPop, "ready");
-		var end = Kit.Img("EndPopup", r, "Ep2End").gameObject;
-		end.transform.localScale = Vector3.zero;
-		da.endPopup = Kit.Pop(end, "end");
+		(dm.readyPnl, da.readyAnim, da.endPopup) = ReadyAndEnd(r, "Ep2");
 
 		DataFactory(r, "FarmEp2");
 		root.SetActive(true);
+	}
+
+	// The ready panel with its popup and the end popup (both popups closed, scale 0), with the episode's sprites.
+	static (GameObject, UiAnimationEditor, UiAnimationEditor) ReadyAndEnd(Transform r, string ep) {
+		var pnl = Kit.Obj("ReadyPnl", r);
+		var readyPop = Kit.Img("ReadyPopup", pnl.transform, ep + "Ready").gameObject;
+		readyPop.transform.localScale = Vector3.zero;
+		var ready = Kit.Pop(readyPop, "ready");
+		var end = Kit.Img("EndPopup", r, ep + "End").gameObject;
+		end.transform.localScale = Vector3.zero;
+		return (pnl, ready, Kit.Pop(end, "end"));
 	}
 }

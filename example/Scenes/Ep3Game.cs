@@ -77,14 +77,7 @@ static partial class Scenes {
 		var gauge = Kit.Add<BoxCollider2D>(Place("Gauge", 0, 800).gameObject);   // the wall gauge the bullet hits
 		gauge.tag = "Gauge"; gauge.size = new Vector2(200, 100);
 
-		// ready panel with its popup; end popup
-		sm.readyPnl = Kit.Obj("ReadyPnl", r);
-		var readyPop = Kit.Img("ReadyPopup", sm.readyPnl.transform, "Ep3Ready").gameObject;
-		readyPop.transform.localScale = Vector3.zero;
-		sa.readyPopup = Kit.Pop(readyPop, "ready");
-		var end = Kit.Img("EndPopup", r, "Ep3End").gameObject;
-		end.transform.localScale = Vector3.zero;
-		sa.endPopup = Kit.Pop(end, "end");
+		(sm.readyPnl, sa.readyPopup, sa.endPopup) = ReadyAndEnd(r, "Ep3");
 
 		DataFactory(r, "FarmEp3");
 		root.SetActive(true);
