@@ -217,16 +217,14 @@ public class SignUp : MonoBehaviour {
           Debug.Log("이미 존재하는 유저");
           break;
         // Only this branch calls enableSignUI(true); after a failure code the inputs remain
-        // disabled.
+        // disabled until the error message is closed (MainErrorManager re-enables them).
         case SUCCESS:
           loading.SetActive(false);
           complete.SetActive(true);
           enableSignUI(true);
 
           loginMgr.inEmail.text = email;
-          // The password is sent untrimmed but copied trimmed into the login form, so the two
-          // differ when it has outer spaces.
-          loginMgr.inPW.text = pw.Trim();
+          loginMgr.inPW.text = pw;
 
           // The 0.6 s delay lets the completion image show before cancel closes the panel.
           Invoke("onSignUpSuccess", 0.6f);

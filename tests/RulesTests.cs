@@ -21,6 +21,8 @@ public class RulesTests {
 	[InlineData("userfarm.com", false)]
 	[InlineData("user@", false)]
 	[InlineData("", false)]
+	[InlineData("Ann@Farm.COM", true)]            // case does not matter
+	[InlineData("my ann@farm.com now", false)]    // the whole text must be the address
 	public void EmailCheck(string email, bool valid) { Assert.Equal(valid, RegexUtilities.IsValidEmail(email)); }
 
 	[Fact]
