@@ -216,9 +216,7 @@ public class EndGameCtrl : MonoBehaviour
 			}
 		}
 
-		// This is a substring test on the raw text, so any "win" inside a nickname also passes and
-		// JsonToInt then returns -1, shown as a loss.
-		if (rankdata.Contains("win"))
+		if (jsonRankData.GetField("win") != null)
         {
 			//win의 값이 1이면 승리, 0이면 패배
 			int win = Common.JsonToInt(rankdata,"win");
@@ -237,7 +235,7 @@ public class EndGameCtrl : MonoBehaviour
 			}
 		}
 
-		if (rankdata.Contains("total"))
+		if (jsonRankData.GetField("total") != null)
         {
 			//총합 랭킹 결과 항목이 있다면 
 			TotalRankingTally(jsonRankData.GetField("total").ToString());
@@ -371,7 +369,7 @@ public class EndGameCtrl : MonoBehaviour
 			}
 		}
 
-		if (totalrankdata.ToString().Contains("win"))
+		if (totalJsonRankData.GetField("win") != null)
 		{
 			//win의 값이 1이면 승리, -1이면 패배, 0이면 미승부
 			int totalwin = Common.JsonToInt(totalrankdata, "win");

@@ -13,6 +13,7 @@ public class RulesTests {
 		Assert.Equal(1, Common.JsonToInt(json, "code"));   // quoted number
 		Assert.Equal(7, Common.JsonToInt(json, "n"));
 		Assert.Equal(-1, Common.JsonToInt(json, "none"));
+		Assert.Equal(-1, Common.JsonToInt(json, "Bob"));   // only inside a value
 	}
 
 	[Theory]

@@ -124,6 +124,14 @@ public class ScoreTests : IClassFixture<Harness> {
 		Show(0, 0, "");
 		Assert.False(Shown("RankingPnl"));
 
+		// a name holding "win" and "total" while those fields are missing: the boards show, with no result picture
+		const string Ed = "{\"chr\":1,\"name\":\"Edwin total\",\"score\":9,\"rank\":1}";
+		Show(0, 0, Ranking(Ed, ""));
+		Assert.True(Shown("RankingPnl") && !Shown("WinImg") && !Shown("LoseImg"));
+		Show(9, 2, Ranking(Ed, ",\"total\":{\"my\":{\"rank\":1,\"score\":9},\"top\":[" + Ed + "]}"));
+		Kit.Tap("TotalRankBtn");
+		Assert.True(Shown("TotalRankingPnl") && !Shown("TotalWinImg") && !Shown("TotalLoseImg"));
+
 		// the story's third game with a total loss: its button replaces the exit, then the exit opens the losing ending
 		Show(9, 2, Ranking(Two, ",\"win\":0" + Total(-1)));
 		Assert.False(Shown("ExitBtn") || Shown("TotalRankingPnl"));

@@ -63,9 +63,7 @@ namespace CommonClasses
 
 			JSONObject jsonTarget = new JSONObject(target);
 
-			// This is a substring test on the raw JSON, not a key lookup, so a value containing
-			// the key text also passes.
-			if (target.Contains(key))
+			if (jsonTarget[key] != null)
 			{
 				if (int.TryParse(jsonTarget[key].ToString().Replace('"', ' ').Trim(), out num))
 				{
@@ -74,7 +72,7 @@ namespace CommonClasses
 				else
 				{
 					Debug.Log("Failed to parse to int");
-					return num;
+					return -1;
 				}
 			}
 			else
