@@ -433,7 +433,9 @@ public class RoomManager : MonoBehaviour
     {
         yield return new WaitUntil(() => firstConnect == true);
 
-        StopCoroutine(corConnectDeley);
+        // A reply after the 15 second timeout finds the delay routine already cleared.
+        if(corConnectDeley != null)
+            StopCoroutine(corConnectDeley);
         
         if(GamePlayer.instance.selectGame != (int)GameName.Name.Story)
         {

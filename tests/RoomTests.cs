@@ -101,8 +101,10 @@ public class RoomTests : IClassFixture<Harness> {
 		Join("320001"); Assert.Equal(Tr("FullRoom"), LobbyError());
 		Join("320002"); Assert.Equal(Tr("KickRoom"), LobbyError());
 		h.Stop();
-		try { Join("320003"); Engine.Run(16f); Assert.Equal(Tr("FailRoom"), LobbyError()); }
+		try { Assert.True(Until(() => Shown("ServerErrorPausePnl"))); Join("320003"); Engine.Run(16f); Assert.Equal(Tr("FailRoom"), LobbyError()); }
 		finally { h.Restart(); }
+		Assert.Equal(Tr("NoRoom"), LobbyError()); // the answer sent on reconnect comes after the timeout
+		h.Send("open FarmDefense 0 320004"); Join("320004"); Joined();
 	}
 
 	[Fact] // job 11

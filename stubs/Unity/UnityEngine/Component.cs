@@ -50,7 +50,7 @@ namespace UnityEngine {
 			}
 			return Runtime.StartCoroutine(this, routine);
 		}
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in Runtime.coroutines) if (c.owner == this && c.root == routine) c.done = true; }
+		public void StopCoroutine(IEnumerator routine) { if (routine == null) throw new NullReferenceException("routine is null"); foreach (var c in Runtime.coroutines) if (c.owner == this && c.root == routine) c.done = true; }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopAllCoroutines() { foreach (var c in Runtime.coroutines) if (c.owner == this) c.done = true; }
 
