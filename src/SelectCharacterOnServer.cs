@@ -227,6 +227,7 @@ public class SelectCharacterOnServer : MonoBehaviour
             else
             {
                 Debug.Log("실패");
+                SelectManager.instance.onGetReady(false);
             }
         });
 
@@ -303,6 +304,7 @@ public class SelectCharacterOnServer : MonoBehaviour
             else
             {
                 Debug.Log("실패");
+                SelectManager.instance.onGetReady(false);
             }
         });
 

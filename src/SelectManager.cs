@@ -203,13 +203,13 @@ public class SelectManager : MonoBehaviour
     }
 
     /// <summary>
-    /// If a failed reply never reaches here, isReadyTmp stays flipped while isReady keeps the last
-    /// approved value.
+    /// A refused request puts isReadyTmp back to the last approved isReady, so the button shows that
+    /// state again and the next click asks for the same change.
     /// </summary>
     public void onGetReady(bool result)
     {
-        if (!result) return;
-        isReady = isReadyTmp;
+        if (result) isReady = isReadyTmp;
+        else isReadyTmp = isReady;
         switch (isReady)
         {
             case 1:

@@ -148,6 +148,15 @@ public class CharselTests : IClassFixture<Harness> {
 		Kit.Tap("ReadyBtn");
 		OK(() => SelectManager.instance.isReady == 0 && !Shown("ReadyImg"));
 		Assert.Equal("FarmDefenseCharsel", Engine.ActiveSceneName);
+		h.Restart(); h.Clear(); // the room is gone: the ready is refused, the button shows ready again
+		Out(h, "^connected / ");
+		Engine.Run(1f);
+		Kit.Tap("ReadyBtn");
+		Out(h, "CharacterSelectConfirmResult \\{\"result\":1");
+		OK(() => !Shown("ReadyImg"));
+		Engine.Run(1f);
+		Kit.Tap("ReadyBtn");
+		Out(h, "<- CharacterSelectConfirm .*\"ready\":\"1\"");
 	}
 
 	[Theory]

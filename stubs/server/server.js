@@ -27,7 +27,7 @@
 //     then OtherSelectedChr [{name, chr}, ..] (the others)
 //   CharacterSelect {chr, current_index} -> CharacterSelectResult {result 0, chr, name} to the room, {result 1} if taken;
 //   character_select -> character_select_result {result 0, chr, idx}; (-1,-1) also sends the others' picks
-//   CharacterSelectConfirm / character_select_confirm {ready} -> ..Result {result 0}; all ready ->
+//   CharacterSelectConfirm / character_select_confirm {ready} -> ..Result {result 0, 1 not in a room}; all ready ->
 //     ClientPlayReady / client_play_ready {} to the room
 //   get_ranking {room_number} -> get_ranking_result {result 0, my {rank, score}, top [{chr, name, score, rank}],
 //     win?, total? (server 9, after its last game: same shape over all games, win 1|-1)}
@@ -277,7 +277,7 @@ function onConnection(sock) {
 
 	const confirm = (camel, d) => {
 		const room = rooms.get(sock.data.room), p = me();
-		if (!p) return log('(not in a room)');
+		if (!p) { log('(not in a room)'); return send(sock, ev(camel, 'CharacterSelectConfirmResult', 'character_select_confirm_result'), { result: 1 }); }
 		p.ready = truthy(d.ready);
 		send(sock, ev(camel, 'CharacterSelectConfirmResult', 'character_select_confirm_result'), { result: 0 });
 		checkAllReady(room, camel);
