@@ -85,6 +85,14 @@ public class UiAnimationEditor : MonoBehaviour {
 		if (moveUiOn)
 			backupStartPos = moveObj.localPosition;
     }
+    /// <summary>
+    /// Deactivation stops the request coroutines before they clear their handles, so the handles
+    /// are cleared here; otherwise every later request would be dropped.
+    /// </summary>
+    void OnDisable() {
+        COwhenMoveForward = COwhenMoveReverse = null;
+        COwhenPopUp = COwhenPopDown = null;
+    }
     void Start() {
         blinkTxt_turn = 1;
         blinkImg_turn = 1;
@@ -185,11 +193,13 @@ public class UiAnimationEditor : MonoBehaviour {
 
     /// <summary>
     /// Waits first for the move to start and then for it to stop. The start is delayed by
-    /// moveUiStartDelay, so waiting only for "not moving" would fire at once. If no move ever
+    /// moveUiStartDelay, so waiting only for "not moving" would fire at once. A move already
+    /// running is waited out first, as the requested one queues behind it. If no move ever
     /// starts, method is never called.
     /// </summary>
     IEnumerator whenMoveEnd(System.Action method, UiAnimationEditor otherUi = null) {
         //무브가 있으면 끝까지 기다림, 같은컴포넌트일때 방어하려고 InUntil 여러개
+        if (isMovingOn) yield return new WaitWhile(() => { bool b = true; return isMovingOn == b; });
         yield return new WaitUntil(() => { bool b = true; return isMovingOn == b; });
         yield return new WaitWhile(() => { bool b = true; return isMovingOn == b; });
         //반대편 컴포넌트에 조건이 있으면 끝까지 기다림, 약간의 시간지연을 두기 위해 While문만 넣음
@@ -220,11 +230,11 @@ public class UiAnimationEditor : MonoBehaviour {
     IEnumerator IEwhenMoveForward() {
         if (IsInvoking(IVK_MoveUi))
             yield return new WaitUntil(() => { return !IsInvoking(IVK_MoveUi); });
+        // Also waits out a move that a reverse request released in the same frame has just
+        // scheduled, so this request queues behind it instead of being dropped below.
         if (isMovingOn)
-            yield return new WaitUntil(() => { return !isMovingOn; });
+            yield return new WaitUntil(() => { return !isMovingOn && !IsInvoking(IVK_MoveUi); });
 
-        // Checked again because a reverse request released in the same frame may already have
-        // scheduled the move.
         if (!IsInvoking(IVK_MoveUi)) {
             // Starts from wherever the object is now, not from backupStartPos.
             curStartPos = moveObj.localPosition;
@@ -257,7 +267,7 @@ public class UiAnimationEditor : MonoBehaviour {
         if (IsInvoking(IVK_MoveUi))
             yield return new WaitUntil(() => { return !IsInvoking(IVK_MoveUi); });
         if (isMovingOn)
-            yield return new WaitUntil(() => { return !isMovingOn; });
+            yield return new WaitUntil(() => { return !isMovingOn && !IsInvoking(IVK_MoveUi); });
 
         if (!IsInvoking(IVK_MoveUi)) {
             curStartPos = moveObj.localPosition;
@@ -374,12 +384,12 @@ public class UiAnimationEditor : MonoBehaviour {
     }
 
     /// <summary>
-    /// Waits for the pop to start and then for it to stop; if no pop ever starts, method is never
-    /// called.
+    /// Waits for the pop to start, with no request still queued behind an earlier pop, and then
+    /// for it to stop; if no pop ever starts, method is never called.
     /// </summary>
     IEnumerator whenPopUpEnd(System.Action method, UiAnimationEditor otherUi = null) {
         //무브가 있으면 끝까지 기다림, 같은컴포넌트일때 방어하려고 InUntil 여러개
-        yield return new WaitUntil(() => { bool b = true; return isPoppingOn == b; });
+        yield return new WaitUntil(() => { bool b = true; return isPoppingOn == b && COwhenPopUp == null && COwhenPopDown == null; });
         yield return new WaitWhile(() => { bool b = true; return isPoppingOn == b; });
         //반대편 컴포넌트에 조건이 있으면 끝까지 기다림, 약간의 시간지연을 두기 위해 While문만 넣음
         if (otherUi != null) yield return new WaitWhile(() => { bool b = true; return otherUi.isPoppingOn == b; });

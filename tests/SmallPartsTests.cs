@@ -1,5 +1,6 @@
 // Issue 11, jobs 28-29: the localization resource loader and slider argument, and the small views (AfterRound,
-// DynamicScrollRect, LoadingAnimCtrl, MessageBlink, SansungBullet), built with Kit as their scenes build them.
+// DynamicScrollRect, LoadingAnimCtrl, MessageBlink, SansungBullet) and the panels' queued pops and slides
+// (UiAnimationEditor), built with Kit as their scenes build them.
 using System.IO;
 using System.Linq;
 using Lean.Localization;
@@ -38,6 +39,10 @@ public class SmallPartsTests {
 		Engine.DataPath = empty;
 		try { loader.getResource(); } finally { Engine.DataPath = null; }
 		Assert.Equal("Error", loader.saveDateTime);
+		// fewer file suffixes than languages: the languages that have one still get their sprites
+		loader.fileLangauge = new System.Collections.Generic.List<string> { "_en" };
+		loader.getResource();
+		Assert.Equal("Ready_en", LeanLocalization.GetTranslationObject("Ready").name);
 
 		// slider value as the text's argument: at start and on change (the scene wires onValueChanged)
 		loader.GetComponent<LeanLocalization>().AddPhrase("Volume").Translations.Add(new LeanTranslation { Language = "English", Text = "Volume {0}" });
@@ -103,5 +108,28 @@ public class SmallPartsTests {
 		b.StopFireBullet();
 		Engine.Run(3f);
 		Assert.True(!b.fire && !b.bulletImg.enabled);
+
+		// UiAnimationEditor (a panel's pop and slide as Kit sets them): requests made while another pop or slide runs
+		var pnl = Kit.Obj("Pnl");
+		var pop = Kit.Pop(pnl);
+		pop.popUpUiPlay();
+		Engine.Step(1f / 30f);
+		pop.popDownUiPlay();                         // queued behind the pop-up, then the panel is hidden and shown again
+		pnl.SetActive(false); pnl.SetActive(true);
+		Engine.Run(1f);
+		pop.btn_popDownSetActiveFalse(pnl);          // a later close still plays and hides the panel
+		Assert.True(Engine.RunUntil(() => !pnl.activeSelf, 2f, realTime: false));
+		var mv = Kit.Move(Kit.Obj("Slide"), new Vector3(100, 0, 0));
+		mv.moveForwardUiPlay();
+		Engine.Run(0.1f);
+		var at = Vector3.one;
+		mv.executeMethodAfterMove(() => at = mv.moveObj.localPosition, reverse: true);   // the action waits for the slide back
+		Engine.Run(1f);
+		Assert.Equal(Vector3.zero, at);
+		mv.moveForwardUiPlay();
+		Engine.Run(0.1f);
+		mv.moveUiReversePlay(); mv.moveForwardUiPlay();   // both queued: back, then out again
+		Engine.Run(1.5f);
+		Assert.Equal(new Vector3(100, 0, 0), mv.moveObj.localPosition);
 	}
 }

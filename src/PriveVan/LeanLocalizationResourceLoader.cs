@@ -71,7 +71,7 @@ namespace PriveVan
 				{
 					if(fileInfo[j].Name.Contains(".meta"))
 						continue;
-					for (int k = 0; k < loader.langaugeList.Count; k++)
+					for (int k = 0; k < Math.Min(loader.langaugeList.Count, loader.fileLangauge.Count); k++)
 					{
 						if (fileInfo [j].Name.Contains (loader.fileLangauge[k]))
 						{	
