@@ -176,7 +176,7 @@ public class DeokpoManager : MonoBehaviour
 
             // Converts a percentage into the 0–1 gauge scale. For example, a pos of "42.5" becomes
             // 0.425.
-            float gPos = float.Parse(CommonClasses.Common.JsonToString(obj, "pos"));
+            float gPos = float.Parse(CommonClasses.Common.JsonToString(obj, "pos"), System.Globalization.CultureInfo.InvariantCulture);
             curDistance = gPos / 100f;
 
             curGauge = new Vector3(curDistance, 1, 1);
@@ -197,9 +197,11 @@ public class DeokpoManager : MonoBehaviour
         socketEvent.Add("send_hp");
         socketEvent.Add("update_score_result");
 
-        // Indexed by user_char, so the order must match animalCtrl.animals.
+        // Indexed by user_char, so the order must match animalCtrl.animals; with no animal (-1) the
+        // name is left unset.
         chrName = new string[] { "Bull", "Cow", "Duck", "Goat", "Hen", "Horse", "Pig", "Rabbit", "Rooster", "Sheep" };
-        chrText.text = Lean.Localization.LeanLocalization.GetTranslationText(chrName[GamePlayer.instance.user.user_char]);
+        if (GamePlayer.instance.user.user_char > -1)
+            chrText.text = Lean.Localization.LeanLocalization.GetTranslationText(chrName[GamePlayer.instance.user.user_char]);
     }
 
     public void StartSign()

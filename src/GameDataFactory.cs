@@ -47,7 +47,7 @@ public class GameDataFactory : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
         JSONObject tmp = new JSONObject();
-        tmp.AddField(string.Empty, gameName);
+        tmp.AddField(EmitGameName, gameName);
         io.EmitJson(EmitSendSignal, tmp.ToString());
     }
 }

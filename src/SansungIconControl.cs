@@ -100,11 +100,13 @@ public class SansungIconControl : MonoBehaviour
             corIconFly = null;
         }
         explo.SetActive(true);
-        StartCoroutine(ResetPos(p));
+        corIconMove = ResetPos(p);
+        StartCoroutine(corIconMove);
     }
 
     /// <summary>
-    /// The 0.8 second wait keeps the explosion visible before the icon jumps back to origin po.
+    /// The 0.8 second wait keeps the explosion visible before the icon jumps back to origin po. It runs
+    /// as corIconMove, so a move, fly or return started meanwhile stops it and hides the explosion.
     /// </summary>
     public IEnumerator ResetPos(int po)
     {
@@ -115,6 +117,7 @@ public class SansungIconControl : MonoBehaviour
 
     public IEnumerator IconMove(Vector3 target, float sp)
     {
+        explo.SetActive(false);
         targetPosSave = target;
         // Exact equality ends the loop because MoveTowards returns the target itself once within
         // one step; with a speed of zero it never arrives.
@@ -137,6 +140,7 @@ public class SansungIconControl : MonoBehaviour
 
     public IEnumerator IconFly(Vector3 target)
     {
+        explo.SetActive(false);
         targetPosSave = target;
         while (playerIcon.localPosition != target)
         {

@@ -255,9 +255,13 @@ public class SansungManger : MonoBehaviour
         socketEvent.Add("get_apple_result");
         socketEvent.Add("update_score_result");
 
-        // Indexed by user_char, so the order is tied to the character indices.
+        // Indexed by user_char, so the order is tied to the character indices; with no animal (-1) the
+        // name is left unset.
         chrName = new string[10] { "Bull", "Cow", "Duck", "Goat", "Hen", "Horse", "Pig", "Rabbit", "Rooster", "Sheep" };
-        chrText.text = Lean.Localization.LeanLocalization.GetTranslationText(chrName[GamePlayer.instance.user.user_char]);
+        if (GamePlayer.instance.user.user_char > -1)
+        {
+            chrText.text = Lean.Localization.LeanLocalization.GetTranslationText(chrName[GamePlayer.instance.user.user_char]);
+        }
     }
 
     public void StartSign()

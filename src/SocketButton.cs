@@ -205,8 +205,8 @@ public class SocketButton : MonoBehaviour
 
             newState = CommonClasses.Common.JsonToString(obj, "state");
 
-            // Any accepted state cancels a pending stun timeout before it is applied.
-            if (COstunDelay != null)
+            // Any accepted state but STUN cancels a pending stun timeout before it is applied.
+            if (COstunDelay != null && !newState.Equals("STUN"))
             {
                 StopCoroutine(COstunDelay);
                 COstunDelay = null;

@@ -1,4 +1,5 @@
 // Issue 8, jobs 20-23: the game scenes reached from a joined room; the headset's part on the server console.
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityHost;
@@ -83,6 +84,7 @@ public class GameTests : IClassFixture<Harness> {
 		Assert.Contains("vibrate", Engine.Records);
 		Engine.Run(3f);
 		Assert.True(Shown("StunPip6") && Shown("StunText"));
+		Farm("STUN"); Until(() => false, 0.5f); // a repeated STUN keeps the 7 s self-return
 		h.Clear();
 		Engine.Run(4.2f);
 		Lane("0", "RETURN");
@@ -100,6 +102,12 @@ public class GameTests : IClassFixture<Harness> {
 		OK(() => Txt("SpeedText") == "0km"); // decay
 		Emit("send_mobile_progress", "{'pos':'50'}");
 		OK(() => Kit.Find("DistanceGauge").transform.localScale.x > 0.45f);
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma locale reads the server's dotted value
+		Emit("send_mobile_progress", "{'pos':'62.5'}");
+		Until(() => Kit.Find("DistanceGauge").transform.localScale.x > 0.55f, 5); Engine.Run(2f);
+		CultureInfo.CurrentCulture = culture;
+		Assert.InRange(Kit.Find("DistanceGauge").transform.localScale.x, 0.6f, 0.63f);
 		ScoreAndEnd("get_end_sign", "0", "EndPopup");
 	}
 
@@ -187,13 +195,30 @@ public class GameTests : IClassFixture<Harness> {
 		Emit("get_apple_result", "{}"); OK(() => Shown("Apple"));
 		Ep3(0);
 		OK(() => !Shown("Apple") && Says("Ep3ReadyState"));
+		Kit.Press("Lane1"); Engine.Run(1f); // at Fire1, a stun, then a fly ended within the stun's 0.8 s reset
+		Ep3(4); OK(() => Says("Ep3StunState"));
+		Ep3(6); OK(() => Says("Ep3FlyState"));
+		Engine.Run(1.5f);
+		Assert.Equal(At("WallTarget"), At("PlayerIcon"));
+	}
+
+	// The headset starts the game while this phone has no animal (-1): Start still runs to its end.
+	[Theory, InlineData("FarmEp2", "Ep2Game"), InlineData("FarmEp3", "Ep3Game")]
+	public void Job21_22_NoAnimalStart(string game, string scene) {
+		code = ToCharsel(h, game);
+		var log = new System.Collections.Generic.List<string>();
+		Engine.LogSink = log.Add;
+		Emit("client_play_ready", "{}");
+		OK(() => Engine.ActiveSceneName == scene);
+		Engine.Run(1f);
+		Assert.DoesNotContain(log, l => l.Contains("Exception"));
 	}
 
 	[Fact]
 	public void Job23_GameDataKeys() {
 		h.Send("data FarmDefense seed,carrot,apple");
 		ToGame("FarmDefense", "FarmDefenseGame");
-		Sent("NeedGameData", "{'':'FarmDefense'}");
+		Sent("NeedGameData", "{'GameName':'FarmDefense'}");
 		OK(() => GamePlayer.instance.gameData.ToString() == "{\"seed\":\"\",\"carrot\":\"\",\"apple\":\"\"}");
 	}
 }

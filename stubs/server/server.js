@@ -31,7 +31,7 @@
 //     ClientPlayReady / client_play_ready {} to the room
 //   get_ranking {room_number} -> get_ranking_result {result 0, my {rank, score}, top [{chr, name, score, rank}],
 //     win?, total? (server 9, after its last game: same shape over all games, win 1|-1)}
-//   NeedGameData {"": game} -> GetGameData {GameData}; RequestBroadcast / request_broadcast {method, scene} ->
+//   NeedGameData {GameName} -> GetGameData {GameData}; RequestBroadcast / request_broadcast {method, scene} ->
 //     ReceiveBroadcast / receive_broadcast to the room; "disconnect" (or a dropped socket) leaves the room.
 const http = require('http');
 const readline = require('readline');
@@ -299,7 +299,7 @@ function onConnection(sock) {
 	});
 
 	on('NeedGameData', (d) => {
-		const game = d[''] !== undefined ? String(d['']) : String(Object.values(d)[0] || '');
+		const game = String(d.GameName ?? '');
 		send(sock, 'GetGameData', { GameData: gameData.get(game) || '' });
 	});
 
