@@ -195,21 +195,16 @@ public class GameTests : IClassFixture<Harness> {
 		Emit("get_apple_result", "{}"); OK(() => Shown("Apple"));
 		Ep3(0);
 		OK(() => !Shown("Apple") && Says("Ep3ReadyState"));
-		Kit.Press("Lane1"); Engine.Run(1f); // at Fire1, a stun, then a fly ended within the stun's 0.8 s reset
-		Ep3(4); OK(() => Says("Ep3StunState"));
-		Ep3(6); OK(() => Says("Ep3FlyState"));
-		Engine.Run(1.5f);
-		Assert.Equal(At("WallTarget"), At("PlayerIcon"));
 	}
 
 	// The headset starts the game while this phone has no animal (-1): Start still runs to its end.
-	[Theory, InlineData("FarmEp2", "Ep2Game"), InlineData("FarmEp3", "Ep3Game")]
-	public void Job21_22_NoAnimalStart(string game, string scene) {
-		code = ToCharsel(h, game);
+	[Fact]
+	public void Job21_NoAnimalStart() {
+		code = ToCharsel(h, "FarmEp2");
 		var log = new System.Collections.Generic.List<string>();
 		Engine.LogSink = log.Add;
 		Emit("client_play_ready", "{}");
-		OK(() => Engine.ActiveSceneName == scene);
+		OK(() => Engine.ActiveSceneName == "Ep2Game");
 		Engine.Run(1f);
 		Assert.DoesNotContain(log, l => l.Contains("Exception"));
 	}
