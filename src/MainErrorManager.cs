@@ -12,6 +12,7 @@ public class MainErrorManager : MonoBehaviour {
     public GameObject quitImage;
 
     int errortype = -1;
+    bool errorUnderQuit;
 
     // Confirm Error
     // errortype 0 : Login error
@@ -56,7 +57,8 @@ public class MainErrorManager : MonoBehaviour {
         {
             quitImage.SetActive(false);
             errorImage.SetActive(true);
-            ErrorCanvas.SetActive(false);
+            // An error that the quit prompt covered shows again, so its own close still unlocks its form.
+            ErrorCanvas.SetActive(errorUnderQuit);
         };
 
         MainAnimationCtrl.instance.offQuitPnlAni(a);
@@ -72,6 +74,7 @@ public class MainErrorManager : MonoBehaviour {
         if (Input.GetKey(KeyCode.Escape)) {
 
             if (!quitImage.activeSelf) {
+                errorUnderQuit = ErrorCanvas.activeSelf && errorImage.activeSelf;
                 ErrorCanvas.SetActive(true);
                 errorImage.SetActive(false);
                 quitImage.SetActive(true);

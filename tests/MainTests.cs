@@ -222,17 +222,24 @@ public class MainTests : IClassFixture<Harness> {
 		Register(mail, "pass1", "Old");
 		BootMain();
 		Kit.Tap("SignUpBtn");
-		void Fill(string m, string pw, string check, string nick, string key) {
+		void Fill(string m, string pw, string check, string nick, string key, bool back = false) {
 			Engine.Run(1.1f);     // the form is locked a second after each Sign up
 			Kit.Type("SignEmailField", m); Kit.Type("SignPwField", pw); Kit.Type("SignPwCheckField", check); Kit.Type("SignNickField", nick);
 			Kit.Tap("SignUpOkBtn");
+			if (back) {           // Back over the error: closing the quit prompt shows the error again
+				Assert.True(Until(() => Shown("ErrorText")));
+				Kit.Back();
+				Assert.True(Until(() => Shown("QuitPnl"), 3));
+				Kit.Tap("QuitCloseBtn");
+			}
 			Error(key);
 		}
 		Fill("bad", "abc", "x", "a!", "NotEmail");         // the first bad field only
 		Fill(mail, "abc", "x", "a!", "NotPwd");
 		Fill(mail, "pass1", "pass2", "a!", "NotMatchPwd");
 		Fill(mail, "pass1", "pass1", "a!", "SignNotNick");
-		Fill(mail, "pass1", "pass1", "Neo", "ExistUser");
+		Fill(mail, "pass1", "pass1", "Neo", "ExistUser", back: true);
+		Assert.True(Kit.Find("SignUpOkBtn").GetComponent<Button>().interactable);   // its close unlocked the form
 	}
 
 	static string ResetCode(Harness h, string mail) {
