@@ -10,7 +10,7 @@
 //   broadcast <code> <method|0> <scene|0>  ReceiveBroadcast / receive_broadcast {method, scene};
 //                                   scene *SelChar* -> CharSelect, *Score* -> Score, *Game* -> Playing
 //   score <code> <name|idx> <n>     store the phone's score, send it GetScore / update_score_result {score}
-//                                   (in a story room: GetScore in its FarmDefense game, else update_score_result)
+//                                   (broadcast and score in a story room: CamelCase in its FarmDefense game, else snake_case)
 //   win <code> <0|1>                the `win` field of get_ranking_result
 //   kick <code> <name>              PlayerKicked / player_kicked {}, seat removed, name refused later
 //   close <code>                    RoomDestroyed / room_destroyed {}, room removed
@@ -139,6 +139,8 @@ function toRoom(room, ev, data, except) {
 	for (const p of room.phones) if (p.sock !== except) p.sock.emit(ev, data);
 }
 const ev = (camel, c, s) => (camel ? c : s);
+// A story room's game events (broadcast, score) follow the game it plays: CamelCase only in its FarmDefense game.
+const played = (room) => (room.server === 9 ? room.story === 0 : room.camel);
 const num = (v, d) => { const n = parseInt(v, 10); return isNaN(n) ? d : n; };
 const truthy = (v) => v === true || v === 1 || /^(1|true)$/i.test(String(v));
 
@@ -362,7 +364,7 @@ function command(line) {
 			if (!needRoom()) return;
 			const m = { method: w[2] || '0', scene: w[3] || '0' };
 			if (m.scene !== '0') setPhase(room, m.scene);
-			return toRoom(room, ev(room.camel, 'ReceiveBroadcast', 'receive_broadcast'), m);
+			return toRoom(room, ev(played(room), 'ReceiveBroadcast', 'receive_broadcast'), m);
 		}
 		case 'score': {
 			if (!needRoom()) return;
@@ -371,8 +373,7 @@ function command(line) {
 			const n = num(w[3], 0);
 			p.total += n - p.score;
 			p.score = n;
-			const camel = room.server === 9 ? room.story === 0 : room.camel;
-			return send(p.sock, ev(camel, 'GetScore', 'update_score_result'), { score: String(n) });
+			return send(p.sock, ev(played(room), 'GetScore', 'update_score_result'), { score: String(n) });
 		}
 		case 'win':
 			if (!needRoom()) return;
