@@ -279,9 +279,10 @@ function onConnection(sock) {
 
 	const confirm = (camel, d) => {
 		const room = rooms.get(sock.data.room), p = me();
-		if (!p) { log('(not in a room)'); return send(sock, ev(camel, 'CharacterSelectConfirmResult', 'character_select_confirm_result'), { result: 1 }); }
+		const answer = ev(camel, 'CharacterSelectConfirmResult', 'character_select_confirm_result');
+		if (!p) { log('(not in a room)'); return send(sock, answer, { result: 1 }); }
 		p.ready = truthy(d.ready);
-		send(sock, ev(camel, 'CharacterSelectConfirmResult', 'character_select_confirm_result'), { result: 0 });
+		send(sock, answer, { result: 0 });
 		checkAllReady(room, camel);
 	};
 	on('CharacterSelectConfirm', (d) => confirm(true, d));
