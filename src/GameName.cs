@@ -23,9 +23,9 @@ public class GameName {
 		get {
 			if (_gameList == null) {
 				_gameList = new Dictionary<int, List<int>>();
-				_gameList.Add((int)0, gameEp1);
-				_gameList.Add((int)1, gameEp2);
-				_gameList.Add((int)2, gameEp3);
+				_gameList.Add(0, gameEp1);
+				_gameList.Add(1, gameEp2);
+				_gameList.Add(2, gameEp3);
 			}
 			return _gameList;
 		}
@@ -36,22 +36,22 @@ public class GameName {
 
 	static GameName() {
 		gameEp1 = new List<int>();
-		gameEp1.Add((int)0);
-		gameEp1.Add((int)6);    //연결1/2/3페이지jpg 번호
-		gameEp1.Add((int)9);    //연결2/2/3페이지jpg 번호
+		gameEp1.Add(0);
+		gameEp1.Add(6);    //연결1/2/3페이지jpg 번호
+		gameEp1.Add(9);    //연결2/2/3페이지jpg 번호
 
         gameEp2 = new List<int>();
-        gameEp2.Add((int)4);    //로딩bg jpg 번호넣기
-        gameEp2.Add((int)7);
+        gameEp2.Add(4);    //로딩bg jpg 번호넣기
+        gameEp2.Add(7);
 
         gameEp3 = new List<int>();
-		gameEp3.Add((int)5);
-		gameEp3.Add((int)8);    //연결8/2/3페이지jpg 번호
+		gameEp3.Add(5);
+		gameEp3.Add(8);    //연결8/2/3페이지jpg 번호
 
 		_gameList = null;
 
 		storyModeNum = new List<int>();
-		storyModeNum.Add((int)9);
+		storyModeNum.Add(9);
 	}
 
 	/// <summary>
