@@ -199,11 +199,11 @@ public class UiAnimationEditor : MonoBehaviour {
     /// </summary>
     IEnumerator whenMoveEnd(System.Action method, UiAnimationEditor otherUi = null) {
         //무브가 있으면 끝까지 기다림, 같은컴포넌트일때 방어하려고 InUntil 여러개
-        if (isMovingOn) yield return new WaitWhile(() => { bool b = true; return isMovingOn == b; });
-        yield return new WaitUntil(() => { bool b = true; return isMovingOn == b; });
-        yield return new WaitWhile(() => { bool b = true; return isMovingOn == b; });
+        if (isMovingOn) yield return new WaitWhile(() => isMovingOn);
+        yield return new WaitUntil(() => isMovingOn);
+        yield return new WaitWhile(() => isMovingOn);
         //반대편 컴포넌트에 조건이 있으면 끝까지 기다림, 약간의 시간지연을 두기 위해 While문만 넣음
-        if (otherUi != null) yield return new WaitWhile(() => { bool b = true; return otherUi.isMovingOn == b; });
+        if (otherUi != null) yield return new WaitWhile(() => otherUi.isMovingOn);
         //기다렸으니 메서드 호출
         method.Invoke();
     }
@@ -290,10 +290,9 @@ public class UiAnimationEditor : MonoBehaviour {
         // curve reaches time 1 after 0.5 s.
         uiTimer += moveUiSpd * (Time.realtimeSinceStartup - startTime);
         startTime = Time.realtimeSinceStartup;
-        var snapshot = uiTimer;
         // The move ends only when the curve value reaches 1, so moveFowardCurve must reach at
         // least 1 or isMovingOn never clears.
-        var lerpVar = moveFowardCurve.Evaluate(snapshot);
+        var lerpVar = moveFowardCurve.Evaluate(uiTimer);
 
         // Vector3.Lerp clamps its factor to 0..1, so curve values above 1 do not overshoot the
         // target.
@@ -389,10 +388,10 @@ public class UiAnimationEditor : MonoBehaviour {
     /// </summary>
     IEnumerator whenPopUpEnd(System.Action method, UiAnimationEditor otherUi = null) {
         //무브가 있으면 끝까지 기다림, 같은컴포넌트일때 방어하려고 InUntil 여러개
-        yield return new WaitUntil(() => { bool b = true; return isPoppingOn == b && COwhenPopUp == null && COwhenPopDown == null; });
-        yield return new WaitWhile(() => { bool b = true; return isPoppingOn == b; });
+        yield return new WaitUntil(() => isPoppingOn && COwhenPopUp == null && COwhenPopDown == null);
+        yield return new WaitWhile(() => isPoppingOn);
         //반대편 컴포넌트에 조건이 있으면 끝까지 기다림, 약간의 시간지연을 두기 위해 While문만 넣음
-        if (otherUi != null) yield return new WaitWhile(() => { bool b = true; return otherUi.isPoppingOn == b; });
+        if (otherUi != null) yield return new WaitWhile(() => otherUi.isPoppingOn);
         //기다렸으니 메서드 호출
         method.Invoke();
     }
