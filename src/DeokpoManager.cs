@@ -539,9 +539,9 @@ public class DeokpoManager : MonoBehaviour
         // Values of 1000 and up get thousands separators (1234 becomes "1,234"). Shorter values
         // are shown as sent, and a non-numeric string throws.
         if (int.Parse(s) >= 1000)
-            gameScore = string.Format("{0:#,###}", int.Parse(s)).ToString();
+            gameScore = string.Format("{0:#,###}", int.Parse(s));
         else
-            gameScore = string.Empty + s;
+            gameScore = s;
 
         gameScoreText.text = gameScore;
     }

@@ -285,8 +285,8 @@ public class EndGameCtrl : MonoBehaviour
 			}
 		}
 
-		this.rankText[index].text = string.Empty + rank.ToString();
-		this.scoreText[index].text = score.ToString();
+		this.rankText[index].text = rank.ToString();
+		this.scoreText[index].text = score;
 
 		//본인일 경우 추가 색상 처리
 		if (index == 0)
@@ -433,8 +433,8 @@ public class EndGameCtrl : MonoBehaviour
 			}
 		}
 
-		this.totalRankText[index].text = string.Empty + rank.ToString();
-		this.totalScoreText[index].text = score.ToString();
+		this.totalRankText[index].text = rank.ToString();
+		this.totalScoreText[index].text = score;
 
 		//본인일 경우 추가 색상 처리
 		if (index == 0)

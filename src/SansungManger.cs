@@ -616,7 +616,7 @@ public class SansungManger : MonoBehaviour
         }
         else
         {
-            formattedString = string.Empty + s;
+            formattedString = s;
         }
 
         gameScoreText.text = formattedString;

@@ -7,10 +7,10 @@ public static class ServerAddress {
     public const string PWReset_Change = "changepw";
 
     public static string combinePWResetURI(string uri, string id) {
-        return URL + uri + "?id=" + id  + "";
+        return URL + uri + "?id=" + id;
     }
 
     public static string combinePWResetURI(string uri, string id, string code) {
-        return URL + uri + "?id=" + id + "&code=" + code + "";
+        return URL + uri + "?id=" + id + "&code=" + code;
     }
 }

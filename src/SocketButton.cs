@@ -542,11 +542,11 @@ public class SocketButton : MonoBehaviour
         int number = int.Parse(s);
         if (number >= 1000)
         {
-            val = string.Format("{0:#,###}", number) + "";
+            val = string.Format("{0:#,###}", number);
         }
         else
         {
-            val = string.Empty + s;
+            val = s;
         }
         scoreText.text = val;
     }
