@@ -149,7 +149,7 @@ public class CommonServerMgr : MonoBehaviour {
             {
                 // Socket.IO, Initialize.
                 var socketManager = GameObject.Find("SocketIOComponent").GetComponent<SocketIOComponent>();
-                io = (Socket)socketManager.socket;
+                io = socketManager.socket;
                 connectServer = socketManager.connectServerNumber;
 
                 if (!serverReconnectCheck.ContainsKey(io.Url.Authority))

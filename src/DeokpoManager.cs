@@ -367,10 +367,9 @@ public class DeokpoManager : MonoBehaviour
         Vector3 gaugeScale = gauge.localScale;
         if (gaugeScale.x < 1f && curDistance > 0f && !stun)
         {
-            Vector3 gaugeS = gauge.localScale;
             // Lerps toward the server value each frame and snaps to full above 0.999, because a
             // Lerp alone never reaches 1.
-            if (gaugeS.x != curDistance)
+            if (gaugeScale.x != curDistance)
             {
                 // 거리 게이지 = 현재 거리 위치
                 gauge.localScale = Vector3.Lerp(gauge.localScale, curGauge, Time.deltaTime * gaugeSpeed);

@@ -23,7 +23,7 @@ public class EndGameCtrl : MonoBehaviour
 	public Text Msg;
 	public Text retryMsg;
 
-    private global::socket.io.Socket io; 
+    private Socket io; 
     
     public Sprite[] backGroundSpr;
 

@@ -463,7 +463,6 @@ public class Login : MonoBehaviour
         localloading.SetActive(true);
         Debug.Log("[Send To Guest Login]");
         yield return new WaitForEndOfFrame();
-        WWWForm form = new WWWForm();
 
         WWW www = new WWW("https://login-server.example/get_nickname");
 

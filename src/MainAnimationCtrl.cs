@@ -113,7 +113,7 @@ public class MainAnimationCtrl : MonoBehaviour
         for (float i = 0; i <= 1f; i = i + 0.04f)
         {
             Color pcolor = new Vector4(1, 1, 1, i);
-            shadowbackground.color = (pcolor);
+            shadowbackground.color = pcolor;
             yield return 0;
         }
         if (shadowbackground.color.a >= 0.9f)

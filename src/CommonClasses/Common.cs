@@ -17,8 +17,7 @@ namespace CommonClasses
 		{
 			string str = string.Empty;
 
-			Dictionary<string, string> dic = new Dictionary<string, string>();
-			dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(target);
+			Dictionary<string, string> dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(target);
 
 			if (dic.ContainsKey(key))
 			{
@@ -38,8 +37,7 @@ namespace CommonClasses
 		{
 			bool boolean = false;
 
-			Dictionary<string, string> dic = new Dictionary<string, string>();
-			dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(target);
+			Dictionary<string, string> dic = JsonConvert.DeserializeObject<Dictionary<string, string>>(target);
 
 			if (dic.ContainsKey(key))
 			{
