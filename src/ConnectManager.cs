@@ -164,8 +164,8 @@ public class ConnectManager : MonoBehaviour
         {
             // On first launch there is no PlayerManager yet, so one is created on a new
             // GameObject.
-            PlayerManager fook = new GameObject("PlayerManager").AddComponent<PlayerManager>();
-            fook.ResetPlayerInfo();
+            PlayerManager playerManager = new GameObject("PlayerManager").AddComponent<PlayerManager>();
+            playerManager.ResetPlayerInfo();
         }
     }
     public void AppQuit()

@@ -37,7 +37,7 @@ public class DeokpoManager : MonoBehaviour
     public string[] stTlist;
 
     public IEnumerator corStunDeley;
-    private IEnumerator corChangeSpeed2;
+    private IEnumerator corChangeSpeed;
     
     public bool hitButtonVersion;
 
@@ -142,7 +142,7 @@ public class DeokpoManager : MonoBehaviour
         {
             int stat = CommonClasses.Common.JsonToInt(obj, "state");
 
-            // State 1 has no branch here; running is driven locally by ChangeSpeed3.
+            // State 1 has no branch here; running is driven locally by ChangeSpeed.
             if (stat == 0)
             {
                 // 준비
@@ -244,14 +244,14 @@ public class DeokpoManager : MonoBehaviour
         }
 
         // 코루틴 변경
-        if (corChangeSpeed2 != null)
+        if (corChangeSpeed != null)
         {
-            StopCoroutine(corChangeSpeed2);
-            corChangeSpeed2 = null;
+            StopCoroutine(corChangeSpeed);
+            corChangeSpeed = null;
         }
 
-        corChangeSpeed2 = ChangeSpeed3(setSpeed);
-        StartCoroutine(corChangeSpeed2);
+        corChangeSpeed = ChangeSpeed(setSpeed);
+        StartCoroutine(corChangeSpeed);
     }
     public void SpeedDown()
     {
@@ -267,14 +267,14 @@ public class DeokpoManager : MonoBehaviour
         }
 
         // 코루틴 변경
-        if (corChangeSpeed2 != null)
+        if (corChangeSpeed != null)
         {
-            StopCoroutine(corChangeSpeed2);
-            corChangeSpeed2 = null;
+            StopCoroutine(corChangeSpeed);
+            corChangeSpeed = null;
         }
 
-        corChangeSpeed2 = ChangeSpeed3(-setSpeed);
-        StartCoroutine(corChangeSpeed2);
+        corChangeSpeed = ChangeSpeed(-setSpeed);
+        StartCoroutine(corChangeSpeed);
     }
 
     public void UpdateSpeedText()
@@ -282,7 +282,7 @@ public class DeokpoManager : MonoBehaviour
         curSpdT.text = speed + "km";
     }
 
-    public IEnumerator ChangeSpeed3(int spd)
+    public IEnumerator ChangeSpeed(int spd)
     {
         // Pressing in the opposite direction first zeroes the speed instead of subtracting from
         // it.
@@ -404,7 +404,7 @@ public class DeokpoManager : MonoBehaviour
 
         // Cancels any speed decay and a pending StunDeley before zeroing everything.
         StopAllCoroutines();
-        corChangeSpeed2 = null;
+        corChangeSpeed = null;
 
         speed = 0;
         maxSpeed = 0;
@@ -455,7 +455,7 @@ public class DeokpoManager : MonoBehaviour
     public void HideState()
     {// 중도 급정지 (준비상태로 돌아가기 전 버튼 숨기기)
         StopAllCoroutines();
-        corChangeSpeed2 = null;
+        corChangeSpeed = null;
 
         speed = 0;
         maxSpeed = 0;
@@ -485,7 +485,7 @@ public class DeokpoManager : MonoBehaviour
         AbleBtn(false, false);
 
         StopAllCoroutines();
-        corChangeSpeed2 = null;
+        corChangeSpeed = null;
 
         speed = 0;
         maxSpeed = 0;

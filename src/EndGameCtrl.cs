@@ -342,21 +342,21 @@ public class EndGameCtrl : MonoBehaviour
 
 		JSONObject totalJsonMy = new JSONObject(totalJsonRankData.GetField("my").ToString());
 
-		int Totla_my_rank = Common.JsonToInt(totalJsonMy.ToString(), "rank");
-		int Totla_my_score = Common.JsonToInt(totalJsonMy.ToString(), "score");
+		int total_my_rank = Common.JsonToInt(totalJsonMy.ToString(), "rank");
+		int total_my_score = Common.JsonToInt(totalJsonMy.ToString(), "score");
 
-		SetTotalRanking(0, GamePlayer.instance.user.user_nickname, GamePlayer.instance.user.user_char, Totla_my_rank, Totla_my_score.ToString());
+		SetTotalRanking(0, GamePlayer.instance.user.user_nickname, GamePlayer.instance.user.user_char, total_my_rank, total_my_score.ToString());
 
 		JSONObject totalJsonTopList = new JSONObject(totalJsonRankData.GetField("top").ToString());
 
 		for (int i = 0; i < totalJsonTopList.list.Count; i++)
 		{
-			int totla_top_chr = int.Parse(totalJsonTopList[i].GetField("chr").ToString().Replace('"', ' ').Trim());
-			string totla_top_name = totalJsonTopList[i].GetField("name").ToString().Replace('"', ' ').Trim();
-			int totla_top_score = int.Parse(totalJsonTopList[i].GetField("score").ToString().Replace('"', ' ').Trim());
-			int totla_top_rank = int.Parse(totalJsonTopList[i].GetField("rank").ToString().Replace('"', ' ').Trim());
+			int total_top_chr = int.Parse(totalJsonTopList[i].GetField("chr").ToString().Replace('"', ' ').Trim());
+			string total_top_name = totalJsonTopList[i].GetField("name").ToString().Replace('"', ' ').Trim();
+			int total_top_score = int.Parse(totalJsonTopList[i].GetField("score").ToString().Replace('"', ' ').Trim());
+			int total_top_rank = int.Parse(totalJsonTopList[i].GetField("rank").ToString().Replace('"', ' ').Trim());
 
-			SetTotalRanking(i + 1, totla_top_name, totla_top_chr, totla_top_rank, totla_top_score.ToString());
+			SetTotalRanking(i + 1, total_top_name, total_top_chr, total_top_rank, total_top_score.ToString());
 		}
 
 		//top에 데이터가 3개에서 부족할 경우 이미지 변경

@@ -230,9 +230,9 @@ public class Login : MonoBehaviour
         {
             inputnickPnl.SetActive(true);
             GamePlayer.instance.user.user_email = email;
-            string[] assess = Regex.Split(nick, "#");
+            string[] nickParts = Regex.Split(nick, "#");
 
-            inputnickPnl.GetComponentInChildren<InputField>().text = assess[0];
+            inputnickPnl.GetComponentInChildren<InputField>().text = nickParts[0];
 
             CommonServerMgr.instance.type = type;
         }

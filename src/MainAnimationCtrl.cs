@@ -53,12 +53,12 @@ public class MainAnimationCtrl : MonoBehaviour
 
     private void whenSceneStart()
     {
-        System.Action ananowSceneStart = () =>
+        System.Action autoLogin = () =>
         {
             if (buttonManager.tglAutoLogin.isOn && !loginMgr.inEmail.text.Equals(string.Empty) && !loginMgr.inPW.text.Equals(string.Empty))
                 buttonManager.onClickLoginButton(); //로그인 프로세스이므로 버튼을 교체하여야 함.
         };
-        loginPnlAni.executeMethodAfterPop(ananowSceneStart, false, true);
+        loginPnlAni.executeMethodAfterPop(autoLogin, false, true);
     }
 
     public void onSignupPnlAni()
@@ -96,16 +96,16 @@ public class MainAnimationCtrl : MonoBehaviour
 
     public void whenSceneChange()
     {
-        System.Action ananowSceneChange = () =>
+        System.Action loadRoom = () =>
             SceneController.instance.setNextScene(SceneController.Room);
-        loginPnlAni.executeMethodAfterPop(ananowSceneChange, true, false);
+        loginPnlAni.executeMethodAfterPop(loadRoom, true, false);
 
     }
     public void whenLocalSceneChange()
     {
-        System.Action ananowSceneChange = () =>
+        System.Action loadRoom = () =>
             SceneController.instance.setNextScene(SceneController.Room);
-        localloginPnlAni.executeMethodAfterPop(ananowSceneChange, true, false);
+        localloginPnlAni.executeMethodAfterPop(loadRoom, true, false);
     }
 
     System.Collections.IEnumerator FadeIn()

@@ -194,20 +194,20 @@ public class SansungManger : MonoBehaviour
         // size; negative hp is shown as 0.
         io.On("send_hp", obj =>
         {
-            float gg = Common.JsonToInt(obj, "hp");
+            float hp = Common.JsonToInt(obj, "hp");
             if (wallHp == 0)
             {
-                wallHp = gg;
+                wallHp = hp;
                 SetMaxGauge((int)wallHp);
-                wallHealth = gg;
+                wallHealth = hp;
             }
             
-            if(gg < 0)
+            if(hp < 0)
             {
-                gg = 0;
+                hp = 0;
             }
 
-            SetGauge(gg);
+            SetGauge(hp);
         });
 
         io.On("is_jump_result", obj =>
@@ -525,46 +525,46 @@ public class SansungManger : MonoBehaviour
     }
 
     /// <summary>
-    /// Points from index gg up get hpPointSpr[1], e.g. 10 points and gg 6 changes points 6 to 9; gg
-    /// at or above the count changes nothing.
+    /// Points from index maxHp up get hpPointSpr[1], e.g. 10 points and maxHp 6 changes points 6 to
+    /// 9; maxHp at or above the count changes nothing.
     /// </summary>
-    public void SetMaxGauge(int gg)
+    public void SetMaxGauge(int maxHp)
     {
-        if(vrHpPoint.Count <= gg)
+        if(vrHpPoint.Count <= maxHp)
         {
             return;
         }
 
-        for (int i = gg; i < vrHpPoint.Count; i ++)
+        for (int i = maxHp; i < vrHpPoint.Count; i ++)
         {
             vrHpPoint[i].sprite = hpPointSpr[1];
         }
     }
 
     /// <summary>
-    /// Below the point count only the point at index ga changes sprite. At or above it, text shows
-    /// the excess over 10, e.g. ga 13 gives "+3"; ga of 10 or less hides it.
+    /// Below the point count only the point at index hp changes sprite. At or above it, text shows
+    /// the excess over 10, e.g. hp 13 gives "+3"; hp of 10 or less hides it.
     /// </summary>
-    public void SetGauge(float ga)
+    public void SetGauge(float hp)
     {
-        if(wallHealth == ga)
+        if(wallHealth == hp)
         {
             return;
         }
 
-        if (vrHpPoint.Count > ga && wallHealth != ga)
+        if (vrHpPoint.Count > hp && wallHealth != hp)
         {
-            vrHpPoint[(int)ga].sprite = hpPointSpr[0];
+            vrHpPoint[(int)hp].sprite = hpPointSpr[0];
         }
-        else if(vrHpPoint.Count <= ga && wallHealth != ga)
+        else if(vrHpPoint.Count <= hp && wallHealth != hp)
         {
-            if(ga - 10 <= 0)
+            if(hp - 10 <= 0)
             {
                 hpMorePointText.gameObject.SetActive(false);
             }
-            hpMorePointText.text = "+" + ((int)ga - 10);
+            hpMorePointText.text = "+" + ((int)hp - 10);
         }
-        wallHealth = ga;
+        wallHealth = hp;
     }
 
     void Update()

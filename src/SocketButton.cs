@@ -169,8 +169,8 @@ public class SocketButton : MonoBehaviour
             // Events for other characters are ignored, and so are replies whose "r" is -1 or -2.
             if (!chr.Equals(CommonClasses.Common.JsonToString(obj, "chr")))
                 return;
-            int cnt = CommonClasses.Common.JsonToInt(obj, "r");
-            switch (cnt)
+            int result = CommonClasses.Common.JsonToInt(obj, "r");
+            switch (result)
             {
                 case 0:
                     break;
@@ -567,12 +567,12 @@ public class SocketButton : MonoBehaviour
         COstunDelay = null;
     }
 
-    IEnumerator endVR(string SN) {
+    IEnumerator endVR(string sceneName) {
         yield return new WaitForSeconds(1f);
         CommonServerMgr.instance.EmitGetRanking();
         yield return new WaitForSeconds(3f);
 
-        if (SN.Equals("FarmDefenseEScore")) {
+        if (sceneName.Equals("FarmDefenseEScore")) {
             UnityEngine.SceneManagement.SceneManager.LoadScene("FarmDefenseScore");
         }
     }
