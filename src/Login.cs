@@ -311,7 +311,7 @@ public class Login : MonoBehaviour
             return;
         }
 
-        if (!nick.HasSpecial() || !nick.IsAround(downlen, uplen))
+        if (!nick.HasNoSpecial() || !nick.IsAround(downlen, uplen))
         {
             inNick.GetComponent<InputField>().text = string.Empty;
             errorMassege.onErrorMessage(LeanLocalization.GetTranslationText("NotNick"), 2); //"Nickname can be used up to 8 characters \nwith English, Korean, and number\n without special characters."

@@ -14,7 +14,7 @@ public static class RegexUtilities
         if (str.Length >= min && str.Length <= max) return true;
         return false;
     }
-    public static bool HasSpecial(this string str)
+    public static bool HasNoSpecial(this string str)
     {
         string newString = Regex.Replace(str, @"[^a-zA-Z\s\d\u3131-\u318E\uAC00-\uD7A3]", string.Empty, RegexOptions.Singleline);
         if (!str.Equals(newString))

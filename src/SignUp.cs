@@ -151,7 +151,7 @@ public class SignUp : MonoBehaviour {
     string nickTrim = nick.Trim();
 
     if (RegexUtilities.IsAround(nickTrim, 1, 8)) {
-      if (RegexUtilities.HasSpecial(nickTrim)) {
+      if (RegexUtilities.HasNoSpecial(nickTrim)) {
         outlineCtrl(NICKNAME, false);
         allDone[NICKNAME] = true;
       }

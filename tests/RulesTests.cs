@@ -31,10 +31,10 @@ public class RulesTests {
 		Assert.True("abcd".IsAround(4, 20));
 		Assert.False("abc".IsAround(4, 20));
 		Assert.False(new string('a', 21).IsAround(4, 20));
-		// HasSpecial is true when the text holds only letters (Latin or Hangul), digits and spaces.
-		Assert.True("Farm 1".HasSpecial());
-		Assert.True("농장7".HasSpecial());
-		Assert.False("farm!".HasSpecial());
-		Assert.False("a#b".HasSpecial());
+		// HasNoSpecial is true when the text holds only letters (Latin or Hangul), digits and spaces.
+		Assert.True("Farm 1".HasNoSpecial());
+		Assert.True("농장7".HasNoSpecial());
+		Assert.False("farm!".HasNoSpecial());
+		Assert.False("a#b".HasNoSpecial());
 	}
 }
