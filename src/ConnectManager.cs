@@ -50,10 +50,9 @@ public class ConnectManager : MonoBehaviour
 
     void Awake() 
     {
-        // Keeps the socket alive and the screen awake while the phone is used as a controller; a
-        // sleepTimeout of -1 disables dimming.
+        // Keeps the socket alive and the screen awake while the phone is used as a controller.
         Application.runInBackground = true;
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.targetFrameRate = 60;
 
         instance = this;

@@ -91,7 +91,7 @@ public class DeokpoManager : MonoBehaviour
 
     void Start()
     {
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         NicknameViewer.instance.language.gameObject.GetComponent<Image>().color = Color.gray;
         NicknameViewer.instance.language.enabled = false;
         NicknameViewer.instance.logoutBtn.GetComponent<Button>().transition = Selectable.Transition.ColorTint;
