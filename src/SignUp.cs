@@ -197,9 +197,7 @@ public class SignUp : MonoBehaviour {
 
     if (string.IsNullOrEmpty(www.error)) {
       Debug.Log("[Server Connected] " + www.text);
-      // ERROR_DATAVERIFICATION is passed here as the second constructor argument, not as a result
-      // code.
-      JSONObject jsonObject = new JSONObject(www.text, ERROR_DATAVERIFICATION, false, false);
+      JSONObject jsonObject = new JSONObject(www.text);
 
       // The server's "code" field picks the outcome; ERROR_DATABASE, ERROR_EMAILSEND and
       // ERROR_DECRYPTION have no case and fall to the generic failure.

@@ -13,9 +13,6 @@ public class JSONObject
 
 	public JSONObject(string text) { token = Parse(text); }
 
-	// maxDepth, storeExcessLevels and strict change nothing here: Newtonsoft parses the whole text.
-	public JSONObject(string text, int maxDepth, bool storeExcessLevels, bool strict) { token = Parse(text); }
-
 	public JSONObject(Dictionary<string, string> fields)
 	{
 		var obj = new JObject();
